@@ -62,7 +62,7 @@ namespace OrarendGenerator.Classes
         }
 
         /// <summary>
-        /// Maps the bool to a status: true gives NemKivantSzoba and false gives NemLehetoseg.
+        /// Maps the bool to a status: true gives LehetsegesOra and false gives NemLehetsegesOra.
         /// StatuszPrioritas stays 0.
         /// </summary>
         public OraHely(int Nap, int Ora, int Hetirend, bool lehetoseg)
@@ -70,7 +70,7 @@ namespace OrarendGenerator.Classes
             this.Nap = Nap;
             this.Ora = Ora;
             this.Hetirend = Hetirend;
-            this.OraHelyStatusz = lehetoseg ? OrarendSzerkesztoOraHelyStatusz.NemKivantSzoba : OrarendSzerkesztoOraHelyStatusz.NemLehetoseg;
+            this.OraHelyStatusz = lehetoseg ? OrarendSzerkesztoOraHelyStatusz.LehetsegesOra : OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra;
             this.OraHelyPrioritas = 0;
 
             this.HivTeremID = 0;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data.Common;
-using OrarendGenerator.Tabla;
-using OrarendGenerator.Ablak;
 using OrarendGenerator.Enums;
 
 namespace OrarendGenerator.Classes
@@ -52,7 +50,7 @@ namespace OrarendGenerator.Classes
                 // Single() throws if the lesson has no Tanorak table or has more than one, so
                 // exactly one table per HivEntitasID is a precondition of every stage. This stage
                 // starts only from mandatory slots.
-                foreach (OraHely ohTanora in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                foreach (OraHely ohTanora in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                     .Single().OraHelyek.Where(x => x.Hetirend == 0 && x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KotelezoOra))
                 {
                     // The priority table sets the order in which slots are tried, and the lesson
@@ -70,12 +68,12 @@ namespace OrarendGenerator.Classes
                         // the last period of the day, with no Ora + 1 slot, is skipped instead of
                         // throwing. Example: Nap 2, Ora 3 needs a slot at Nap 2, Ora 4, Hetirend
                         // 0.
-                        if (kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                        if (kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                             .Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora + 1 && x.Hetirend == Hetirend).Any())
                         {
                             // Single() still throws if the lesson table holds more than one slot
                             // with the same day, period and week pattern.
-                            OraHely ohKetOrasTanoraHivatkozas = kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                            OraHely ohKetOrasTanoraHivatkozas = kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                             .Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora + 1 && x.Hetirend == Hetirend).Single();
 
                             // Mandatory followed by mandatory is the strongest pair, which is why
@@ -106,7 +104,7 @@ namespace OrarendGenerator.Classes
 
                 // The start is still mandatory here; only the status required for the second
                 // period differs from the first stage.
-                foreach (OraHely ohTanora in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                foreach (OraHely ohTanora in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                     .Single().OraHelyek.Where(x => x.Hetirend == 0 && x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KotelezoOra))
                 {
                     if (oraHelyPrioritas.Nap == ohTanora.Nap
@@ -119,10 +117,10 @@ namespace OrarendGenerator.Classes
 
                         // A missing Ora + 1 slot makes this starting slot fail in this stage, and
                         // the search moves on to the next slot.
-                        if (kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                        if (kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                             .Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora + 1 && x.Hetirend == Hetirend).Any())
                         {
-                            OraHely ohKetOrasTanoraHivatkozas = kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                            OraHely ohKetOrasTanoraHivatkozas = kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                             .Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora + 1 && x.Hetirend == Hetirend).Single();
 
                             // Only a possible second period is accepted here. A mandatory second
@@ -152,7 +150,7 @@ namespace OrarendGenerator.Classes
 
                 // From here on the starting slot has a weaker status. Each later stage changes
                 // only the status the start must have.
-                foreach (OraHely ohTanora in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                foreach (OraHely ohTanora in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                     .Single().OraHelyek.Where(x => x.Hetirend == 0 && x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.LehetsegesOra))
                 {
                     if (oraHelyPrioritas.Nap == ohTanora.Nap
@@ -165,10 +163,10 @@ namespace OrarendGenerator.Classes
 
                         // The Any() check guards the Single() below in the same way as in the
                         // first stage.
-                        if (kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                        if (kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                             .Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora + 1 && x.Hetirend == Hetirend).Any())
                         {
-                            OraHely ohKetOrasTanoraHivatkozas = kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                            OraHely ohKetOrasTanoraHivatkozas = kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                             .Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora + 1 && x.Hetirend == Hetirend).Single();
 
                             // The pair is accepted when OrahelyStatuszCompare, given the second
@@ -199,7 +197,7 @@ namespace OrarendGenerator.Classes
 
                 // The start must be restricted level 1. The second period is judged by the same
                 // comparison as in the possible-possible stage.
-                foreach (OraHely ohTanora in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                foreach (OraHely ohTanora in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                     .Single().OraHelyek.Where(x => x.Hetirend == 0 && x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra1))
                 {
                     if (oraHelyPrioritas.Nap == ohTanora.Nap
@@ -210,10 +208,10 @@ namespace OrarendGenerator.Classes
                         Ora = ohTanora.Ora;
                         Hetirend = ohTanora.Hetirend;
 
-                        if (kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                        if (kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                             .Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora + 1 && x.Hetirend == Hetirend).Any())
                         {
-                            OraHely ohKetOrasTanoraHivatkozas = kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                            OraHely ohKetOrasTanoraHivatkozas = kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                             .Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora + 1 && x.Hetirend == Hetirend).Single();
 
                             // Accepted when the comparison returns the start's restricted-1
@@ -244,7 +242,7 @@ namespace OrarendGenerator.Classes
 
                 // The start must be restricted level 2, and this stage runs only after every level
                 // 1 start has failed.
-                foreach (OraHely ohTanora in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                foreach (OraHely ohTanora in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                     .Single().OraHelyek.Where(x => x.Hetirend == 0 && x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra2))
                 {
                     if (oraHelyPrioritas.Nap == ohTanora.Nap
@@ -255,10 +253,10 @@ namespace OrarendGenerator.Classes
                         Ora = ohTanora.Ora;
                         Hetirend = ohTanora.Hetirend;
 
-                        if (kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                        if (kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                             .Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora + 1 && x.Hetirend == Hetirend).Any())
                         {
-                            OraHely ohKetOrasTanoraHivatkozas = kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                            OraHely ohKetOrasTanoraHivatkozas = kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                             .Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora + 1 && x.Hetirend == Hetirend).Single();
 
                             // Accepted when the comparison returns the start's restricted-2
@@ -287,7 +285,7 @@ namespace OrarendGenerator.Classes
                     continue;
 
                 // The start must be restricted level 3.
-                foreach (OraHely ohTanora in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                foreach (OraHely ohTanora in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                     .Single().OraHelyek.Where(x => x.Hetirend == 0 && x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra3))
                 {
                     if (oraHelyPrioritas.Nap == ohTanora.Nap
@@ -298,10 +296,10 @@ namespace OrarendGenerator.Classes
                         Ora = ohTanora.Ora;
                         Hetirend = ohTanora.Hetirend;
 
-                        if (kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                        if (kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                             .Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora + 1 && x.Hetirend == Hetirend).Any())
                         {
-                            OraHely ohKetOrasTanoraHivatkozas = kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                            OraHely ohKetOrasTanoraHivatkozas = kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                             .Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora + 1 && x.Hetirend == Hetirend).Single();
 
                             // Accepted when the comparison returns the start's restricted-3
@@ -330,7 +328,7 @@ namespace OrarendGenerator.Classes
                     continue;
 
                 // The start must be restricted level 4.
-                foreach (OraHely ohTanora in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                foreach (OraHely ohTanora in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                     .Single().OraHelyek.Where(x => x.Hetirend == 0 && x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra4))
                 {
                     if (oraHelyPrioritas.Nap == ohTanora.Nap
@@ -341,10 +339,10 @@ namespace OrarendGenerator.Classes
                         Ora = ohTanora.Ora;
                         Hetirend = ohTanora.Hetirend;
 
-                        if (kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                        if (kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                             .Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora + 1 && x.Hetirend == Hetirend).Any())
                         {
-                            OraHely ohKetOrasTanoraHivatkozas = kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                            OraHely ohKetOrasTanoraHivatkozas = kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                             .Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora + 1 && x.Hetirend == Hetirend).Single();
 
                             // Accepted when the comparison returns the start's restricted-4
@@ -374,7 +372,7 @@ namespace OrarendGenerator.Classes
 
                 // The start must be restricted level 5, the last level searched. A start with any
                 // other status is never returned.
-                foreach (OraHely ohTanora in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                foreach (OraHely ohTanora in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                     .Single().OraHelyek.Where(x => x.Hetirend == 0 && x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra5))
                 {
                     if (oraHelyPrioritas.Nap == ohTanora.Nap
@@ -385,10 +383,10 @@ namespace OrarendGenerator.Classes
                         Ora = ohTanora.Ora;
                         Hetirend = ohTanora.Hetirend;
 
-                        if (kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                        if (kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                             .Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora + 1 && x.Hetirend == Hetirend).Any())
                         {
-                            OraHely ohKetOrasTanoraHivatkozas = kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntityEnums.HiviatkozasTipusa.Tanorak && x.HivEntitasID == tanora.HivID)
+                            OraHely ohKetOrasTanoraHivatkozas = kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
                             .Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora + 1 && x.Hetirend == Hetirend).Single();
 
                             // Accepted when the comparison returns the start's restricted-5
@@ -407,6 +405,33 @@ namespace OrarendGenerator.Classes
                 throw new Exception();
 
             return Tuple.Create(Nap, Ora, Hetirend);
+        }
+
+        /// <summary>
+        /// Returns (Nap, Ora, Hetirend) for a single period: the week pattern 0 slot of the lesson
+        /// table with the strongest status, mandatory first, then possible, then restricted 1 to
+        /// 5, taken in the order of the priority table. Slots listed in already are skipped. It
+        /// throws when no slot is left.
+        /// </summary>
+        private Tuple<int, int, int> GetNapOraHetirendEgy(Generator kimenet, Tanora tanora, OrarendiTabla tablaPrioritas, List<Tuple<int, int, int>> already = null)
+        {
+            OrarendSzerkesztoOraHelyStatusz[] sorrend = { OrarendSzerkesztoOraHelyStatusz.KotelezoOra, OrarendSzerkesztoOraHelyStatusz.LehetsegesOra,
+                OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra1, OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra2,
+                OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra3, OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra4,
+                OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra5 };
+            List<OraHely> tanoraHelyek = kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID)
+                .Single().OraHelyek.Where(x => x.Hetirend == 0).ToList();
+            foreach (OrarendSzerkesztoOraHelyStatusz statusz in sorrend)
+            {
+                foreach (OraHely oraHelyPrioritas in tablaPrioritas.OraHelyek.Where(x => x.Hetirend == 0).OrderByDescending(x => x.OraHelyPrioritas))
+                {
+                    if (already != null && already.Any(x => x.Item1 == oraHelyPrioritas.Nap && x.Item2 == oraHelyPrioritas.Ora && x.Item3 == oraHelyPrioritas.Hetirend))
+                        continue;
+                    if (tanoraHelyek.Any(x => x.Nap == oraHelyPrioritas.Nap && x.Ora == oraHelyPrioritas.Ora && x.OraHelyStatusz == statusz))
+                        return Tuple.Create(oraHelyPrioritas.Nap, oraHelyPrioritas.Ora, 0);
+                }
+            }
+            throw new Exception();
         }
     }
 }

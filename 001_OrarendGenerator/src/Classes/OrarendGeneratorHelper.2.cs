@@ -1,6 +1,5 @@
 using OrarendGenerator.Classes;
 using OrarendGenerator.Enums;
-using OrarendGenerator.Repositories;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -158,9 +157,9 @@ namespace OrarendGenerator.Classes
         {
             UtkozoOraszamResponse response = new UtkozoOraszamResponse();
             Csoport csoport = Model.Csoportok.Where(x => x.HivID == tanora.HivCsoportID).Single();
-            // Every group that is not Disztinkt is collected, and these are the groups whose hour
+            // The groups of the lesson's parallel set are collected, and these are the groups whose hour
             // totals set the maximum.
-            List<Csoport> csoportok = Model.Csoportok.Where(x => x.Csoporttipus != CsoportTipus.Disztinkt).ToList();
+            List<Csoport> csoportok = Model.Csoportok.Where(x => x.DisztinktCsopID == csoport.DisztinktCsopID).ToList();
             List<Osztaly> osztalyok = new List<Osztaly>();
 
             int utkozo = csoportok.Count;
@@ -176,22 +175,22 @@ namespace OrarendGenerator.Classes
                 }
                 if (count > max) max = count;
 
-                foreach (CsoportOsztaly cso in Model.CsoportOsztalyok.Where(x => x.HivCsoportID == cs.HivID))
+                foreach (CsoportOsztaly cso in Model.CsoportOsztalyok.Where(x => x.CsoportID == cs.HivID))
                 {
-                    if (!osztalyok.Any(x => x.ID == cso.HivOsztalyID))
+                    if (!osztalyok.Any(x => x.HivID == cso.OsztalyID))
                     {
-                        osztalyok.Add(Model.Osztalyok.Where(x => x.ID == cso.HivOsztalyID).Single());
+                        osztalyok.Add(Model.Osztalyok.Where(x => x.HivID == cso.OsztalyID).Single());
                     }
                 }
             }
                     
                     // The classes linked to the lesson's own group through the distinct
                     // group–class links are added too. Duplicates by ID are skipped.
-                    foreach (var cso in Model.DisztinktCsoportOsztalyok.Where(x => x.HivCsoportID == tanora.HivCsoportID))
+                    foreach (var cso in Model.DisztinktCsoportOsztalyok.Where(x => x.DisztinktCsopID == csoport.DisztinktCsopID))
                     {
-                        if (!osztalyok.Any(x => x.ID == cso.HivOsztalyID))
+                        if (!osztalyok.Any(x => x.HivID == cso.OsztalyID))
                         {
-                            osztalyok.Add(Model.Osztalyok.Where(x => x.ID == cso.HivOsztalyID).Single());
+                            osztalyok.Add(Model.Osztalyok.Where(x => x.HivID == cso.OsztalyID).Single());
                         }
                     }
 
@@ -210,8 +209,8 @@ namespace OrarendGenerator.Classes
             response.Oraszam = Convert.ToInt32(Math.Ceiling(max));
             response.TantargyOraszam = Convert.ToInt32(Math.Ceiling(tmax));
             response.Csoportok = csoportok;
-            response.Tanorak = Model.Tanorak.Where(x => x.HivCsoportID == tanora.HivCsoportID);
-            response.Pedagogusok = Model.Pedagogusok.Where(x => x.TanoraSet.Any(y => y.HivCsoportID == tanora.HivCsoportID));
+            response.Tanorak = Model.Tanorak.Where(x => csoportok.Any(c => c.HivID == x.HivCsoportID));
+            response.Pedagogusok = Model.Pedagogusok.Where(x => Model.Tanorak.Any(y => y.HivPedagogusID == x.HivID && y.HivCsoportID == tanora.HivCsoportID));
             response.Osztalyok = osztalyok;
             response.IsDuplaora = false;
             response.IsLehetAznap = false;
@@ -232,7 +231,7 @@ namespace OrarendGenerator.Classes
                             // every table of this group at the same day and hour through
                             // OrahelyStatuszCompare.
                             OrarendSzerkesztoOraHelyStatusz os = OrarendSzerkesztoOraHelyStatusz.KotelezoOra;
-                            foreach (OrarendiTabla ogt in Model.OrarendiTablak.Where(x => x.HivCsoportID == tanora.HivCsoportID))
+                            foreach (OrarendiTabla ogt in Model.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Csoport && x.HivEntitasID == tanora.HivCsoportID))
                             {
                                 foreach (OraHely ohely in ogt.OraHelyek.Where(x => x.Nap == nap && x.Ora == ora))
                                 {

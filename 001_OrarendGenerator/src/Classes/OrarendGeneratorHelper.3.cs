@@ -19,11 +19,11 @@ namespace OrarendGenerator.Classes
             if (lehetsegesek.Count == 0)
             {
                 List<OraHely> csoportok = new List<OraHely>();
-                foreach (var csoport in Model.CsoportOsztalyok.Where(x => x.HivOsztalyID == OsztalyId))
+                foreach (var csoport in Model.CsoportOsztalyok.Where(x => x.OsztalyID == OsztalyId))
                 {
-                    OrarendiTabla ModelCsoport = Model.OrarendiTablak.Where(x => x.EntitasTipus == 4 && x.HivEntitasID == csoport.HivCsopID).Single();
-                    OrarendiTabla OriginalCsoport = Original.OrarendiTablak.Where(x => x.EntitasTipus == 4 && x.HivEntitasID == csoport.HivCsopID).Single();
-                    csoportok = SearchForLehetsegesFilledOutCsoport(ModelOsztaly, OriginalOsztaly, OriginalCsoport, ModelCsoport);
+                    OrarendiTabla ModelCsoport = Model.OrarendiTablak.Where(x => x.EntitasTipus == 4 && x.HivEntitasID == csoport.CsoportID).Single();
+                    OrarendiTabla OriginalCsoport = Original.OrarendiTablak.Where(x => x.EntitasTipus == 4 && x.HivEntitasID == csoport.CsoportID).Single();
+                    csoportok.AddRange(SearchForLehetsegesFilledOutCsoport(ModelOsztaly, OriginalOsztaly, OriginalCsoport, ModelCsoport));
                 }
                 // A slot already collected is not added again, so each day and hour appears at
                 // most once in lehetsegesek.
@@ -34,13 +34,13 @@ namespace OrarendGenerator.Classes
                 }
                 // Distinct groups are reached indirectly: through the distinct-group links of the
                 // class, then every group that shares that distinct id.
-                foreach (var dcsoport in Model.DisztinktCsoportOsztalyok.Where(x => x.HivOsztalyID == OsztalyId))
+                foreach (var dcsoport in Model.DisztinktCsoportOsztalyok.Where(x => x.OsztalyID == OsztalyId))
                 {
-                    foreach (var csoport in Model.Csoportok.Where(x => x.DisztinktCsopID == dcsoport.HivDCsopID))
+                    foreach (var csoport in Model.Csoportok.Where(x => x.DisztinktCsopID == dcsoport.DisztinktCsopID))
                     {
-                        OrarendiTabla ModelCsoport = Model.OrarendiTablak.Where(x => x.EntitasTipus == 4 && x.HivEntitasID == csoport.CsoportID).Single();
-                        OrarendiTabla OriginalCsoport = Original.OrarendiTablak.Where(x => x.EntitasTipus == 4 && x.HivEntitasID == csoport.CsoportID).Single();
-                        csoportok = SearchForLehetsegesFilledOutCsoport(ModelOsztaly, OriginalOsztaly, OriginalCsoport, ModelCsoport);
+                        OrarendiTabla ModelCsoport = Model.OrarendiTablak.Where(x => x.EntitasTipus == 4 && x.HivEntitasID == csoport.HivID).Single();
+                        OrarendiTabla OriginalCsoport = Original.OrarendiTablak.Where(x => x.EntitasTipus == 4 && x.HivEntitasID == csoport.HivID).Single();
+                        csoportok.AddRange(SearchForLehetsegesFilledOutCsoport(ModelOsztaly, OriginalOsztaly, OriginalCsoport, ModelCsoport));
                     }
                     foreach (var cs in csoportok)
                     {
@@ -49,11 +49,10 @@ namespace OrarendGenerator.Classes
                     }
                 }
             }
-            // list is declared outside the slot loop and is never cleared. Ids gathered at earlier
-            // slots are still in it when later slots are checked.
-            List<int> list = new List<int>();
             foreach (var hely in lehetsegesek)
             {
+                // list is made anew for each slot, so only the lessons at that slot are moved.
+                List<int> list = new List<int>();
                 // Each candidate slot is scanned for lesson tables (type 0 or 1) holding a final
                 // A-week lesson there. These are the lessons that could move into the requested
                 // Nap and Ora.
@@ -70,15 +69,15 @@ namespace OrarendGenerator.Classes
                     }
                     else if (tantargy.HivOsztalyID > 0)
                         continue;
-                    else if (Model.CsoportOsztalyok.Any(x => x.HivOsztalyID == OsztalyId && x.HivCsopID == tantargy.HivCsoportID))
+                    else if (Model.CsoportOsztalyok.Any(x => x.OsztalyID == OsztalyId && x.CsoportID == tantargy.HivCsoportID))
                     {
                         list.Add(tantargy.HivID);
                         continue;
                     }
                     else
                     {
-                        var cs = Model.Csoportok.Where(x => x.CsoportID == tantargy.HivCsoportID).Single();
-                        if (Model.DisztinktCsoportOsztalyok.Any(x => x.HivDCsopID == cs.DisztinktCsopID))
+                        var cs = Model.Csoportok.Where(x => x.HivID == tantargy.HivCsoportID).Single();
+                        if (Model.DisztinktCsoportOsztalyok.Any(x => x.DisztinktCsopID == cs.DisztinktCsopID && x.OsztalyID == OsztalyId))
                         {
                             list.Add(tantargy.HivID);
                             continue;
@@ -256,9 +255,9 @@ namespace OrarendGenerator.Classes
                         // When all lessons are placed but extra-mandatory slots are still open,
                         // the matching tables in orig get a higher ExtraPrioritas. Then g is set
                         // back to orig and the loop goes round again.
-                        foreach (var xtabla in g.OrarendiTablak.Where(x => x.OraHelyek.Where(y => y.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.ExtraKotelezoOra).Count() > 0))
+                        foreach (var xtabla in g.OrarendiTablak.Where(x => x.OraHelyek.Where(y => y.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KotelezoOra).Count() > 0))
                         {
-                            if (xtabla.OraHelyek.Where(y => y.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.ExtraKotelezoOra).Count() > 0)
+                            if (xtabla.OraHelyek.Where(y => y.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KotelezoOra).Count() > 0)
                             {
                                 // FirstOrDefault yields null when orig has no table with the same
                                 // type and id. In that case the next line throws, and the catch
@@ -336,12 +335,12 @@ namespace OrarendGenerator.Classes
                         // subject and the same teacher.
                         if (tanora.HivCsoportID > 0)
                         {
-                            var aktcsoport = g.Csoportok.Where(x => x.CsoportID == tanora.HivCsoportID).Single();
+                            var aktcsoport = g.Csoportok.Where(x => x.HivID == tanora.HivCsoportID).Single();
                             if (aktcsoport.DisztinktCsopID > 0)
                             {
                                 foreach (Csoport dcsoportelem in g.Csoportok.Where(x => x.DisztinktCsopID == aktcsoport.DisztinktCsopID))
                                 {
-                                    foreach (var tan2ora in g.Tanorak.Where(x => x.HivCsoportID == dcsoportelem.CsoportID && x.HivTantargyID == tanora.HivTantargyID && x.HivPedagogusID == tanora.HivPedagogusID))
+                                    foreach (var tan2ora in g.Tanorak.Where(x => x.HivCsoportID == dcsoportelem.HivID && x.HivTantargyID == tanora.HivTantargyID && x.HivPedagogusID == tanora.HivPedagogusID))
                                     {
                                         // The room is searched with the original lesson, and the
                                         // result is then stored for each sibling lesson.

@@ -205,23 +205,23 @@ namespace OrarendGenerator.Classes
         }
 
         /// <summary>
-        /// The outer and inner loops go over the same child groups, so a group is also paired with
-        /// itself. The result is false as soon as any child group of hivCsoportId has a lesson. It
-        /// is true when no child group has a lesson, including when there are no child groups.
+        /// The outer and inner loops go over the groups of hivCsoportId's parallel set, each paired
+        /// with the others. The result is false as soon as one teacher teaches two of them. It
+        /// is true when no teacher does.
         /// </summary>
         public Boolean EllenorizCsoportTobbCsoportEgyTanarDisztinkt(Generator g, Int32 hivCsoportId)
         {
             Boolean isSame = false;
 
             foreach (Csoport tmpcs in g.Csoportok
-                                      .Where(x => x.CsopSzuloID == hivCsoportId))
+                                      .Where(x => x.DisztinktCsopID == g.Csoportok.Single(y => y.HivID == hivCsoportId).DisztinktCsopID))
             {
                 foreach (Csoport tmpcs2 in g.Csoportok
-                    .Where(x => x.CsopSzuloID == hivCsoportId))
+                    .Where(x => x.DisztinktCsopID == tmpcs.DisztinktCsopID && x.HivID != tmpcs.HivID))
                 {
                     foreach (Tanora t in g.Tanorak.Where(x => x.HivCsoportID == tmpcs.HivID))
                     {
-                        if (g.Tanorak.Where(x => x.HivCsoportID == tmpcs2.HivID).Count() > 0)
+                        if (g.Tanorak.Where(x => x.HivCsoportID == tmpcs2.HivID && x.HivPedagogusID == t.HivPedagogusID).Count() > 0)
                             isSame = true;
                         if (isSame) break;
                     }

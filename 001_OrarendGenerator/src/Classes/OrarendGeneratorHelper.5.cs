@@ -40,11 +40,11 @@ namespace OrarendGenerator.Classes
             {
                 if (tanora.HivOsztalyID > 0)
                 {
-                    HetirendAzonosito = Model.Osztalyok.Where(x => x.OsztalyID == tanora.HivOsztalyID).Single().Hetirend;
+                    HetirendAzonosito = Model.Osztalyok.Where(x => x.HivID == tanora.HivOsztalyID).Single().Hetirend;
                 }
                 else
                 {
-                    HetirendAzonosito = Model.Csoportok.Where(x => x.CsoportID == tanora.HivCsoportID).Single().Hetirend;
+                    HetirendAzonosito = Model.Csoportok.Where(x => x.HivID == tanora.HivCsoportID).Single().Hetirend;
                 }
             }
 
@@ -73,18 +73,18 @@ namespace OrarendGenerator.Classes
                     tmpOrarendiTabla = OraHelyBetetele(tmpOrarendiTabla, Nap, Ora, Hetirend, HetirendAzonosito, true, Model, "", tanora.HivCsoportID);
                 }
 
-                var csop = Model.Csoportok.Where(x => x.CsoportID == tanora.HivCsoportID).FirstOrDefault();
+                var csop = Model.Csoportok.Where(x => x.HivID == tanora.HivCsoportID).FirstOrDefault();
 
-                // Groups of tipus 1 propagate the slot to the classes in the distinct group-class
-                // list. Other groups use the full list. No class is touched when the group is not
+                // Groups in a parallel set propagate the slot to the classes linked to the set.
+                // Other groups use their own class links. No class is touched when the group is not
                 // found.
-                foreach (var item in Model.DisztinktCsoportOsztalyok.Where(x => csop != null && csop.tipus == 1 && x.CsoportID == tanora.HivCsoportID))
+                foreach (var item in Model.DisztinktCsoportOsztalyok.Where(x => csop != null && csop.DisztinktCsopID > 0 && x.DisztinktCsopID == csop.DisztinktCsopID))
                 {
                     tmpOrarendiTabla = Model.OrarendiTablak.Where(x => x.HivEntitasID == item.OsztalyID && x.EntitasTipus == 5).Single().OraHelyek;
                     tmpOrarendiTabla = OraHelyBetetele(tmpOrarendiTabla, Nap, Ora, Hetirend, HetirendAzonosito, true, Model, "", item.OsztalyID);
                 }
 
-                foreach (var item in Model.CsoportOsztalyok.Where(x => csop != null && csop.tipus != 1 && x.CsoportID == tanora.HivCsoportID))
+                foreach (var item in Model.CsoportOsztalyok.Where(x => csop != null && csop.DisztinktCsopID == 0 && x.CsoportID == tanora.HivCsoportID))
                 {
                     tmpOrarendiTabla = Model.OrarendiTablak.Where(x => x.HivEntitasID == item.OsztalyID && x.EntitasTipus == 5).Single().OraHelyek;
                     tmpOrarendiTabla = OraHelyBetetele(tmpOrarendiTabla, Nap, Ora, Hetirend, HetirendAzonosito, true, Model, "", item.OsztalyID);
@@ -97,7 +97,7 @@ namespace OrarendGenerator.Classes
 
             // Rooms not flagged TobbOra are occupied like any other entity. Multi-lesson rooms
             // instead record how many lessons share the slot.
-            if (!Model.Termek.Where(x => x.HivTeremID == TeremId).Single().TobbOra)
+            if (!Model.Termek.Where(x => x.HivID == TeremId).Single().TobbOra)
             {
                 tmpOrarendiTabla = Model.OrarendiTablak.Where(x => x.HivEntitasID == TeremId && x.EntitasTipus == 6).Single().OraHelyek;
                 tmpOrarendiTabla = OraHelyBetetele(tmpOrarendiTabla, Nap, Ora, Hetirend, HetirendAzonosito, true, Model, "", TeremId);
@@ -105,9 +105,9 @@ namespace OrarendGenerator.Classes
             else
             {
                 // The post-increment means Sorszama is the count before this placement. A stored
-                // count of 2 gives LehetsegesOra2 and leaves 3 behind. Every value outside 1 to 4,
-                // including 0, maps to LehetsegesOra5.
-                int Sorszama = Model.Termek.Where(x => x.HivTeremID == TeremId).Single().TobbOraSzam++;
+                // count of 2 gives KorlatozottanLehetsegesOra2 and leaves 3 behind. Every value outside 1 to 4,
+                // including 0, maps to KorlatozottanLehetsegesOra5.
+                int Sorszama = Model.Termek.Where(x => x.HivID == TeremId).Single().TobbOraSzam++;
 
                 // Single requires exactly one room slot with this Nap, Ora and Hetirend, otherwise
                 // it throws.
@@ -121,16 +121,16 @@ namespace OrarendGenerator.Classes
                         blue.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.LehetsegesOra;
                         break;
                     case 2:
-                        blue.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.LehetsegesOra2;
+                        blue.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra2;
                         break;
                     case 3:
-                        blue.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.LehetsegesOra3;
+                        blue.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra3;
                         break;
                     case 4:
-                        blue.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.LehetsegesOra4;
+                        blue.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra4;
                         break;
                     default:
-                        blue.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.LehetsegesOra5;
+                        blue.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra5;
                         break;
                 }
             }
@@ -159,9 +159,9 @@ namespace OrarendGenerator.Classes
             }
 
 
-            // A second pass over the teacher table. It passes entity 0 and TeremId so the room is
-            // recorded on the teacher's slot.
-            tmpOrarendiTabla = Model.OrarendiTablak.Where(x => x.HivEntitasID == tanora.HivPedagogusID && x.EntitasTipus == 2).Single().OraHelyek;
+            // The lesson's own table is marked too, with the room, which is where the placement is
+            // read back from.
+            tmpOrarendiTabla = Model.OrarendiTablak.Where(x => x.HivEntitasID == tanora.HivID && x.EntitasTipus == 0).Single().OraHelyek;
             tmpOrarendiTabla = OraHelyBetetele(tmpOrarendiTabla, Nap, Ora, Hetirend, HetirendAzonosito, true, Model, "", 0,
                 TeremId);
 
@@ -226,8 +226,8 @@ namespace OrarendGenerator.Classes
                     }
                 }
 
-                // Both placement flags act on the class's ToroTeremId room. The Single lookup on
-                // Osztalyok requires the lesson's HivOsztalyID to match exactly one class, and
+                // Both placement flags act on the class's home room, its room link. The Single lookup on the
+                // room table requires that link, and
                 // that room must have exactly one table.
                 if (tanora.ElhelyezesTavol)
                 {
@@ -237,13 +237,13 @@ namespace OrarendGenerator.Classes
                         // period restricted-possible. The same period in every other room is
                         // closed.
                         foreach (var item in Model.OrarendiTablak
-                        .Where(x => x.HivEntitasID == Model.Osztalyok.Where(o => o.OsztalyID == tanora.HivOsztalyID).Single().ToroTeremId && x.EntitasTipus == 6)
+                        .Where(x => x.HivEntitasID == Model.OsztalyTermek.Where(o => o.OsztalyID == tanora.HivOsztalyID).Select(o => o.TeremID).FirstOrDefault() && x.EntitasTipus == 6)
                         .Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora))
                         {
                             item.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra5;
                         }
                         foreach (var item in Model.OrarendiTablak
-                        .Where(x => x.HivEntitasID != Model.Osztalyok.Where(o => o.OsztalyID == tanora.HivOsztalyID).Single().ToroTeremId && x.EntitasTipus == 6))
+                        .Where(x => x.HivEntitasID != Model.OsztalyTermek.Where(o => o.OsztalyID == tanora.HivOsztalyID).Select(o => o.TeremID).FirstOrDefault() && x.EntitasTipus == 6))
                         {
                             foreach (var por in item.OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora))
                             {
@@ -253,7 +253,7 @@ namespace OrarendGenerator.Classes
                     }
 
                     foreach (var item in Model.OrarendiTablak
-                        .Where(x => x.HivEntitasID == Model.Osztalyok.Where(o => o.OsztalyID == tanora.HivOsztalyID).Single().ToroTeremId && x.EntitasTipus == 6)
+                        .Where(x => x.HivEntitasID == Model.OsztalyTermek.Where(o => o.OsztalyID == tanora.HivOsztalyID).Select(o => o.TeremID).FirstOrDefault() && x.EntitasTipus == 6)
                         .Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora))
                     {
                         item.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra5;
@@ -265,13 +265,13 @@ namespace OrarendGenerator.Classes
                     if (tanora.OriginalHivID > 0)
                     {
                         foreach (var item in Model.OrarendiTablak
-                        .Where(x => x.HivEntitasID == Model.Osztalyok.Where(o => o.OsztalyID == tanora.HivOsztalyID).Single().ToroTeremId && x.EntitasTipus == 6)
+                        .Where(x => x.HivEntitasID == Model.OsztalyTermek.Where(o => o.OsztalyID == tanora.HivOsztalyID).Select(o => o.TeremID).FirstOrDefault() && x.EntitasTipus == 6)
                         .Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora))
                         {
                             item.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra5;
                         }
                         foreach (var item in Model.OrarendiTablak
-                        .Where(x => x.HivEntitasID != Model.Osztalyok.Where(o => o.OsztalyID == tanora.HivOsztalyID).Single().ToroTeremId && x.EntitasTipus == 6))
+                        .Where(x => x.HivEntitasID != Model.OsztalyTermek.Where(o => o.OsztalyID == tanora.HivOsztalyID).Select(o => o.TeremID).FirstOrDefault() && x.EntitasTipus == 6))
                         {
                             foreach (var por in item.OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora))
                             {
@@ -281,7 +281,7 @@ namespace OrarendGenerator.Classes
                     }
 
                     foreach (var item in Model.OrarendiTablak
-                        .Where(x => x.HivEntitasID == Model.Osztalyok.Where(o => o.OsztalyID == tanora.HivOsztalyID).Single().ToroTeremId && x.EntitasTipus == 6)
+                        .Where(x => x.HivEntitasID == Model.OsztalyTermek.Where(o => o.OsztalyID == tanora.HivOsztalyID).Select(o => o.TeremID).FirstOrDefault() && x.EntitasTipus == 6)
                         .Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora))
                     {
                         item.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra5;
@@ -300,10 +300,10 @@ namespace OrarendGenerator.Classes
                     foreach (var item in Model.OrarendiTablak
                     .Where(x => x.HivEntitasID == tanora.HivPedagogusID && x.EntitasTipus == 2).Single()
                     .OraHelyek.Where(x => x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.LehetsegesOra
-                    && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.LehetsegesOra2
-                    && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.LehetsegesOra3
-                    && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.LehetsegesOra4
-                    && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.LehetsegesOra5))
+                    && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra2
+                    && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra3
+                    && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra4
+                    && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra5))
                     {
                         item.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.VeglegesenUresOra;
                     }
@@ -312,10 +312,10 @@ namespace OrarendGenerator.Classes
                     {
                         foreach (var por in item.OraHelyek
                         .Where(x => x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.LehetsegesOra
-                        && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.LehetsegesOra2
-                        && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.LehetsegesOra3
-                        && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.LehetsegesOra4
-                        && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.LehetsegesOra5))
+                        && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra2
+                        && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra3
+                        && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra4
+                        && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra5))
                         {
                             por.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.VeglegesenUresOra;
                         }
@@ -325,10 +325,10 @@ namespace OrarendGenerator.Classes
                 foreach (var item in Model.OrarendiTablak
                 .Where(x => x.HivEntitasID == TeremId && x.EntitasTipus == 6).Single().OraHelyek
                 .Where(x => x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.LehetsegesOra
-                && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.LehetsegesOra2
-                && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.LehetsegesOra3
-                && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.LehetsegesOra4
-                && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.LehetsegesOra5))
+                && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra2
+                && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra3
+                && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra4
+                && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra5))
                 {
                     item.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.VeglegesenUresOra;
                 }

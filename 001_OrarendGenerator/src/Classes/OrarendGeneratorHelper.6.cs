@@ -269,23 +269,23 @@ namespace OrarendGenerator.Classes
         }
 
         /// <summary>
-        /// For every lesson spread over more than one weekly rotation, this recomputes each
-        /// non-zero week slot of the teacher's table by folding in the constraints of the other
-        /// tables, and then reconciles the week 0 slots. The Model is changed in place and the same
+        /// For every lesson with hours left, this recomputes each slot of the lesson's table by
+        /// folding in the constraints of its teacher, group, class and room tables, and then, with
+        /// week rotations, reconciles the week 0 slots. The Model is changed in place and the same
         /// instance is returned.
         /// </summary>
         public Generator TanoraOrahelyFrissites(Generator Model)
         {
-            foreach (var tanora in Model.Tanorak.Where(x => (x.MaxHetirend-x.MinHetirend)>0))
+            foreach (var tanora in Model.Tanorak.Where(x => x.Oraszam > 0))
             {
-                // SingleOrDefault throws if more than one table lists the teacher. Only
-                // rotation-specific slots are recomputed here, and rotation 0 is handled in the
+                // SingleOrDefault throws if the lesson has more than one table. Every
+                // slot is recomputed here, and rotation 0 is reconciled again in the
                 // second loop.
-                var orahelyek = Model.OrarendiTablak.SingleOrDefault(x => x.Tanarok.Select(y => y.TanarID).Contains(tanora.HivTanarID)).OraHelyek.Where(w => w.Hetirend > 0);
+                var orahelyek = Model.OrarendiTablak.SingleOrDefault(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID).OraHelyek.Where(w => w.Hetirend >= 0);
                 foreach (var orahely in orahelyek)
                 {
                     OrarendSzerkesztoOraHelyStatusz Valasz = orahely.OraHelyStatusz;
-                    // A mandatory mark on the teacher's own slot is lowered to plain possible.
+                    // A mandatory mark on the lesson's own slot is lowered to plain possible.
                     // After this, KotelezoOra can come back only from a class table through the
                     // promotions below.
                     if (orahely.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KotelezoOra)
@@ -293,9 +293,9 @@ namespace OrarendGenerator.Classes
                     OrarendSzerkesztoOraHelyStatusz OrarendTablaStatusz = OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra;
                     // The every-week slot is checked first, because anything fixed there also
                     // occupies each individual week.
-                    OrarendTablaStatusz = Model.OrarendiTablak.SingleOrDefault(x => x.Tanarok.Select(y => y.TanarID).Contains(tanora.HivTanarID)).OraHelyek.Where(w => w.Nap == orahely.Nap && w.Ora == orahely.Ora && w.Hetirend == 0).SingleOrDefault().OraHelyStatusz;
+                    OrarendTablaStatusz = Model.OrarendiTablak.SingleOrDefault(x => x.EntitasTipus == (int)OrarendTipusEnum.Pedagogus && x.HivEntitasID == tanora.HivPedagogusID).OraHelyek.Where(w => w.Nap == orahely.Nap && w.Ora == orahely.Ora && w.Hetirend == 0).SingleOrDefault().OraHelyStatusz;
                     Valasz = OrahelyStatuszCompare(OrarendTablaStatusz, Valasz);
-                    OrarendTablaStatusz = Model.OrarendiTablak.SingleOrDefault(x => x.Tanarok.Select(y => y.TanarID).Contains(tanora.HivTanarID)).OraHelyek.Where(w => w.Nap == orahely.Nap && w.Ora == orahely.Ora && w.Hetirend == orahely.Hetirend).SingleOrDefault().OraHelyStatusz;
+                    OrarendTablaStatusz = Model.OrarendiTablak.SingleOrDefault(x => x.EntitasTipus == (int)OrarendTipusEnum.Pedagogus && x.HivEntitasID == tanora.HivPedagogusID).OraHelyek.Where(w => w.Nap == orahely.Nap && w.Ora == orahely.Ora && w.Hetirend == orahely.Hetirend).SingleOrDefault().OraHelyStatusz;
                     Valasz = OrahelyStatuszCompare(OrarendTablaStatusz, Valasz);
                     // Room availability is folded with the permissive compare, starting from the
                     // strictest value. The result is the best status among the lesson's rooms. If
@@ -303,7 +303,7 @@ namespace OrarendGenerator.Classes
                     OrarendSzerkesztoOraHelyStatusz helSt = OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra;
                     foreach (var teremid in tanora.HivTeremIDs)
                     {
-                        helSt = OrahelyStatuszCompareNegate(Model.OrarendiTablak.SingleOrDefault(x => x.TeremID == teremid).OraHelyek.SingleOrDefault(w => w.Nap == orahely.Nap && w.Ora == orahely.Ora && w.Hetirend == orahely.Hetirend).OraHelyStatusz, helSt);
+                        helSt = OrahelyStatuszCompareNegate(Model.OrarendiTablak.SingleOrDefault(x => x.EntitasTipus == (int)OrarendTipusEnum.Terem && x.HivEntitasID == teremid).OraHelyek.SingleOrDefault(w => w.Nap == orahely.Nap && w.Ora == orahely.Ora && w.Hetirend == orahely.Hetirend).OraHelyStatusz, helSt);
                         if (helSt == OrarendSzerkesztoOraHelyStatusz.LehetsegesOra)
                         {
                             // LehetsegesOra is the loosest value, so no later room can improve on
@@ -316,9 +316,9 @@ namespace OrarendGenerator.Classes
                     Valasz = OrahelyStatuszCompare(helSt, Valasz);
                     if (tanora.HivCsoportID > 0)
                     {
-                        OrarendTablaStatusz = Model.OrarendiTablak.SingleOrDefault(x => x.Tanarok.Select(y => y.TanarID).Contains(tanora.HivTanarID)).OraHelyek.Where(w => w.Nap == orahely.Nap && w.Ora == orahely.Ora && w.Hetirend == orahely.Hetirend).SingleOrDefault().OraHelyStatusz;
+                        OrarendTablaStatusz = Model.OrarendiTablak.SingleOrDefault(x => x.EntitasTipus == (int)OrarendTipusEnum.Csoport && x.HivEntitasID == tanora.HivCsoportID).OraHelyek.Where(w => w.Nap == orahely.Nap && w.Ora == orahely.Ora && w.Hetirend == orahely.Hetirend).SingleOrDefault().OraHelyStatusz;
                         Valasz = OrahelyStatuszCompare(OrarendTablaStatusz, Valasz);
-                        var csop = Model.Csoportok.Where(x => x.CsopID == tanora.HivCsoportID).FirstOrDefault();
+                        var csop = Model.Csoportok.Where(x => x.HivID == tanora.HivCsoportID).FirstOrDefault();
                         // When the group belongs to a distinct-group set, every class in that set
                         // must be free as well as the group's own classes. Each class table is
                         // folded in one after another, so the strictest status among them wins.
@@ -326,7 +326,7 @@ namespace OrarendGenerator.Classes
                         {
                             foreach (var csoposzt in Model.DisztinktCsoportOsztalyok.Where(x => x.DisztinktCsopID == csop.DisztinktCsopID))
                             {
-                                OrarendTablaStatusz = Model.OrarendiTablak.SingleOrDefault(x => x.OsztalyID == csoposzt.OsztalyID).OraHelyek.Where(w => w.Nap == orahely.Nap && w.Ora == orahely.Ora && w.Hetirend == orahely.Hetirend).SingleOrDefault().OraHelyStatusz;
+                                OrarendTablaStatusz = Model.OrarendiTablak.SingleOrDefault(x => x.EntitasTipus == (int)OrarendTipusEnum.Osztaly && x.HivEntitasID == csoposzt.OsztalyID).OraHelyek.Where(w => w.Nap == orahely.Nap && w.Ora == orahely.Ora && w.Hetirend == orahely.Hetirend).SingleOrDefault().OraHelyStatusz;
                                 // The plain compare would keep LehetsegesOra here because Statusz
                                 // wins ties at the top level. This branch lets a mandatory class
                                 // slot raise the result to KotelezoOra.
@@ -335,9 +335,9 @@ namespace OrarendGenerator.Classes
                                 else
                                     Valasz = OrahelyStatuszCompare(OrarendTablaStatusz, Valasz);
                             }
-                            foreach (var csoposzt in Model.CsoportOsztalyok.Where(x => x.CsopID == tanora.HivCsoportID))
+                            foreach (var csoposzt in Model.CsoportOsztalyok.Where(x => x.CsoportID == tanora.HivCsoportID))
                             {
-                                OrarendTablaStatusz = Model.OrarendiTablak.SingleOrDefault(x => x.OsztalyID == csoposzt.OsztalyID).OraHelyek.Where(w => w.Nap == orahely.Nap && w.Ora == orahely.Ora && w.Hetirend == orahely.Hetirend).SingleOrDefault().OraHelyStatusz;
+                                OrarendTablaStatusz = Model.OrarendiTablak.SingleOrDefault(x => x.EntitasTipus == (int)OrarendTipusEnum.Osztaly && x.HivEntitasID == csoposzt.OsztalyID).OraHelyek.Where(w => w.Nap == orahely.Nap && w.Ora == orahely.Ora && w.Hetirend == orahely.Hetirend).SingleOrDefault().OraHelyStatusz;
                                 if (OrarendTablaStatusz == OrarendSzerkesztoOraHelyStatusz.KotelezoOra && Valasz == OrarendSzerkesztoOraHelyStatusz.LehetsegesOra)
                                     Valasz = OrarendSzerkesztoOraHelyStatusz.KotelezoOra;
                                 else
@@ -346,9 +346,9 @@ namespace OrarendGenerator.Classes
                         }
                         else
                         {
-                            foreach (var csoposzt in Model.CsoportOsztalyok.Where(x => x.CsopID == tanora.HivCsoportID))
+                            foreach (var csoposzt in Model.CsoportOsztalyok.Where(x => x.CsoportID == tanora.HivCsoportID))
                             {
-                                OrarendTablaStatusz = Model.OrarendiTablak.SingleOrDefault(x => x.OsztalyID == csoposzt.OsztalyID).OraHelyek.Where(w => w.Nap == orahely.Nap && w.Ora == orahely.Ora && w.Hetirend == orahely.Hetirend).SingleOrDefault().OraHelyStatusz;
+                                OrarendTablaStatusz = Model.OrarendiTablak.SingleOrDefault(x => x.EntitasTipus == (int)OrarendTipusEnum.Osztaly && x.HivEntitasID == csoposzt.OsztalyID).OraHelyek.Where(w => w.Nap == orahely.Nap && w.Ora == orahely.Ora && w.Hetirend == orahely.Hetirend).SingleOrDefault().OraHelyStatusz;
                                 if (OrarendTablaStatusz == OrarendSzerkesztoOraHelyStatusz.KotelezoOra && Valasz == OrarendSzerkesztoOraHelyStatusz.LehetsegesOra)
                                     Valasz = OrarendSzerkesztoOraHelyStatusz.KotelezoOra;
                                 else
@@ -360,24 +360,24 @@ namespace OrarendGenerator.Classes
                     else
                     {
                         // A lesson without a group is checked only against its own class table.
-                        OrarendTablaStatusz = Model.OrarendiTablak.SingleOrDefault(x => x.OsztalyID == tanora.HivOsztalyID).OraHelyek.Where(w => w.Nap == orahely.Nap && w.Ora == orahely.Ora && w.Hetirend == orahely.Hetirend).SingleOrDefault().OraHelyStatusz;
+                        OrarendTablaStatusz = Model.OrarendiTablak.SingleOrDefault(x => x.EntitasTipus == (int)OrarendTipusEnum.Osztaly && x.HivEntitasID == tanora.HivOsztalyID).OraHelyek.Where(w => w.Nap == orahely.Nap && w.Ora == orahely.Ora && w.Hetirend == orahely.Hetirend).SingleOrDefault().OraHelyStatusz;
                         if (OrarendTablaStatusz == OrarendSzerkesztoOraHelyStatusz.KotelezoOra && Valasz == OrarendSzerkesztoOraHelyStatusz.LehetsegesOra)
                             Valasz = OrarendSzerkesztoOraHelyStatusz.KotelezoOra;
                         else
                             Valasz = OrahelyStatuszCompare(OrarendTablaStatusz, Valasz);
                     }
-                    // The combined status replaces the teacher's slot before the next slot is
-                    // read. Later lessons of the same teacher therefore start from these updated
+                    // The combined status replaces the lesson's slot before the next slot is
+                    // read. Later refreshes of the same lesson therefore start from these updated
                     // values.
                     orahely.OraHelyStatusz = Valasz;
                 }
                 // The second pass over rotation 0 slots runs after the week-specific slots of this
                 // lesson are updated.
-                foreach (var orahely in Model.OrarendiTablak.SingleOrDefault(x => x.Tanarok.Select(y => y.TanarID).Contains(tanora.HivTanarID)).OraHelyek.Where(w => w.Hetirend == 0))
+                foreach (var orahely in Model.OrarendiTablak.SingleOrDefault(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID).OraHelyek.Where(w => w.Hetirend == 0 && Model.Hetirendek.Count() > 1))
                 {
                     var src = orahely.OraHelyStatusz;
-                    var hetirend0 = Model.OrarendiTablak.SingleOrDefault(x => x.Tanarok.Select(y => y.TanarID).Contains(tanora.HivTanarID)).OraHelyek.Single(w => w.Nap == orahely.Nap && w.Ora == orahely.Ora && w.Hetirend == 0).OraHelyStatusz;
-                    var hetirend1 = Model.OrarendiTablak.SingleOrDefault(x => x.Tanarok.Select(y => y.TanarID).Contains(tanora.HivTanarID)).OraHelyek.Single(w => w.Nap == orahely.Nap && w.Ora == orahely.Ora && w.Hetirend == 1).OraHelyStatusz;
+                    var hetirend0 = Model.OrarendiTablak.SingleOrDefault(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID).OraHelyek.Single(w => w.Nap == orahely.Nap && w.Ora == orahely.Ora && w.Hetirend == 0).OraHelyStatusz;
+                    var hetirend1 = Model.OrarendiTablak.SingleOrDefault(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID).OraHelyek.Single(w => w.Nap == orahely.Nap && w.Ora == orahely.Ora && w.Hetirend == 1).OraHelyStatusz;
                     // Slots already fixed or permanently empty are kept as they are.
                     if (
                         src == OrarendSzerkesztoOraHelyStatusz.VeglegesOra

@@ -15,7 +15,7 @@ namespace OrarendGenerator.Classes
             // This is the span between the last and first hour numbers. Only the lowest tiers use
             // it.
             Int32 napok_szama = Model.Intezmeny.LegutolsoOra - Model.Intezmeny.LegelsoOra;
-            foreach (OrarendiTabla tabla in Model.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTipus.Tanora))
+            foreach (OrarendiTabla tabla in Model.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora))
             {
                 // Single throws unless exactly one lesson matches the table's entity id.
                 Tanora aktualistanora = Model.Tanorak.Where(x => x.HivID == tabla.HivEntitasID).Single();
@@ -138,7 +138,7 @@ namespace OrarendGenerator.Classes
             // This gathers the week pattern 0 slots of every table that is neither a lesson nor
             // empty, so one day and hour can appear once per such table.
             List<OraHely> otcount = new List<OraHely>();
-            foreach (OrarendiTabla ot in Model.OrarendiTablak.Where(x => x.EntitasTipus != EntitasTipus.Tanora && x.EntitasTipus != EntitasTipus.Ures))
+            foreach (OrarendiTabla ot in Model.OrarendiTablak.Where(x => x.EntitasTipus != (int)OrarendTipusEnum.Tanora && x.EntitasTipus != (int)OrarendTipusEnum.Ures))
             {
                 otcount.AddRange(ot.OraHelyek.Where(x => x.Hetirend == 0));
             }
@@ -198,16 +198,16 @@ namespace OrarendGenerator.Classes
                 // statuses only move toward more restricted.
                 foreach (var xtanora in Model.Tanorak.Where(x => x.Oraszam > 0.0)
                                                     .Join(Model.Csoportok, y => y.HivCsoportID, z => z.HivID, (y, z) => new { csoport = z.HivID, tanarid = y.HivPedagogusID })
-                                                    .Where(y => (!(aktcsoport.CsoportOsztalyok.Select(x => x.OsztalyID).Intersect(Model.Csoportok.Where(x => x.HivID == y.csoport).Single().CsoportOsztalyok.Select(x => x.OsztalyID)).Any()) &&
-                                                    (!aktcsoport.DisztinktCsoportOsztalyok.Select(x => x.OsztalyID).Intersect(Model.Csoportok.Where(x => x.HivID == y.csoport).Single().CsoportOsztalyok.Select(x => x.OsztalyID)).Any())) &&
+                                                    .Where(y => (!(Model.CsoportOsztalyok.Where(co => co.CsoportID == aktcsoport.HivID).Select(x => x.OsztalyID).Intersect(Model.CsoportOsztalyok.Where(co => co.CsoportID == Model.Csoportok.Where(x => x.HivID == y.csoport).Single().HivID).Select(x => x.OsztalyID)).Any()) &&
+                                                    (!Model.DisztinktCsoportOsztalyok.Where(d => aktcsoport.DisztinktCsopID > 0 && d.DisztinktCsopID == aktcsoport.DisztinktCsopID).Select(x => x.OsztalyID).Intersect(Model.CsoportOsztalyok.Where(co => co.CsoportID == Model.Csoportok.Where(x => x.HivID == y.csoport).Single().HivID).Select(x => x.OsztalyID)).Any())) &&
                                                     y.tanarid == tanora.HivPedagogusID && tanora.HivCsoportID != y.csoport))
                 {
-                    foreach (OraHely orahely in Model.OrarendiTablak.Where(x => x.HivEntitasID == tanora.HivID && x.EntitasTipus == EntitasTipus.Tanora).Single().OraHelyek)
+                    foreach (OraHely orahely in Model.OrarendiTablak.Where(x => x.HivEntitasID == tanora.HivID && x.EntitasTipus == (int)OrarendTipusEnum.Tanora).Single().OraHelyek)
                     {
                         //Lehetsegesek másolása
                         if ((orahely.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.LehetsegesOra || orahely.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra1))
                         {
-                            OraHely csoporthely = Model.OrarendiTablak.Where(x => x.HivEntitasID == xtanora.csoport && x.EntitasTipus == EntitasTipus.Csoport).SingleOrDefault().OraHelyek.Where(x => x.Hetirend == orahely.Hetirend && x.Nap == orahely.Nap && x.Ora == orahely.Ora).SingleOrDefault();
+                            OraHely csoporthely = Model.OrarendiTablak.Where(x => x.HivEntitasID == xtanora.csoport && x.EntitasTipus == (int)OrarendTipusEnum.Csoport).SingleOrDefault().OraHelyek.Where(x => x.Hetirend == orahely.Hetirend && x.Nap == orahely.Nap && x.Ora == orahely.Ora).SingleOrDefault();
                             if (!(csoporthely.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra1 && csoporthely.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra2 && csoporthely.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra3 && csoporthely.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra4 && csoporthely.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra5) || csoporthely.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra)
                             {
                                 orahely.OraHelyStatusz = csoporthely.OraHelyStatusz;
@@ -216,7 +216,7 @@ namespace OrarendGenerator.Classes
                         //Korlátozottan 1
                         if (orahely.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra2)
                         {
-                            OraHely csoporthely = Model.OrarendiTablak.Where(x => x.HivEntitasID == xtanora.csoport && x.EntitasTipus == EntitasTipus.Csoport).SingleOrDefault().OraHelyek.Where(x => x.Hetirend == orahely.Hetirend && x.Nap == orahely.Nap && x.Ora == orahely.Ora).SingleOrDefault();
+                            OraHely csoporthely = Model.OrarendiTablak.Where(x => x.HivEntitasID == xtanora.csoport && x.EntitasTipus == (int)OrarendTipusEnum.Csoport).SingleOrDefault().OraHelyek.Where(x => x.Hetirend == orahely.Hetirend && x.Nap == orahely.Nap && x.Ora == orahely.Ora).SingleOrDefault();
                             if (!(csoporthely.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra3 && csoporthely.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra4 && csoporthely.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra5) || csoporthely.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra)
                             {
                                 orahely.OraHelyStatusz = csoporthely.OraHelyStatusz;
@@ -227,7 +227,7 @@ namespace OrarendGenerator.Classes
                         // further change can result.
                         if (orahely.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra3)
                         {
-                            OraHely csoporthely = Model.OrarendiTablak.Where(x => x.HivEntitasID == xtanora.csoport && x.EntitasTipus == EntitasTipus.Csoport).SingleOrDefault().OraHelyek.Where(x => x.Hetirend == orahely.Hetirend && x.Nap == orahely.Nap && x.Ora == orahely.Ora).SingleOrDefault();
+                            OraHely csoporthely = Model.OrarendiTablak.Where(x => x.HivEntitasID == xtanora.csoport && x.EntitasTipus == (int)OrarendTipusEnum.Csoport).SingleOrDefault().OraHelyek.Where(x => x.Hetirend == orahely.Hetirend && x.Nap == orahely.Nap && x.Ora == orahely.Ora).SingleOrDefault();
                             if (!(csoporthely.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra4 && csoporthely.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra5) || csoporthely.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra)
                             {
                                 orahely.OraHelyStatusz = csoporthely.OraHelyStatusz;
@@ -236,7 +236,7 @@ namespace OrarendGenerator.Classes
                         //Korlátozottan2
                         if (orahely.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra4)
                         {
-                            OraHely csoporthely = Model.OrarendiTablak.Where(x => x.HivEntitasID == xtanora.csoport && x.EntitasTipus == EntitasTipus.Csoport).SingleOrDefault().OraHelyek.Where(x => x.Hetirend == orahely.Hetirend && x.Nap == orahely.Nap && x.Ora == orahely.Ora).SingleOrDefault();
+                            OraHely csoporthely = Model.OrarendiTablak.Where(x => x.HivEntitasID == xtanora.csoport && x.EntitasTipus == (int)OrarendTipusEnum.Csoport).SingleOrDefault().OraHelyek.Where(x => x.Hetirend == orahely.Hetirend && x.Nap == orahely.Nap && x.Ora == orahely.Ora).SingleOrDefault();
                             if (csoporthely.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra5 || csoporthely.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra)
                             {
                                 orahely.OraHelyStatusz = csoporthely.OraHelyStatusz;
@@ -245,7 +245,7 @@ namespace OrarendGenerator.Classes
                         //Korlátozottan után
                         if (orahely.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra5)
                         {
-                            OraHely csoporthely = Model.OrarendiTablak.Where(x => x.HivEntitasID == xtanora.csoport && x.EntitasTipus == EntitasTipus.Csoport).SingleOrDefault().OraHelyek.Where(x => x.Hetirend == orahely.Hetirend && x.Nap == orahely.Nap && x.Ora == orahely.Ora).SingleOrDefault();
+                            OraHely csoporthely = Model.OrarendiTablak.Where(x => x.HivEntitasID == xtanora.csoport && x.EntitasTipus == (int)OrarendTipusEnum.Csoport).SingleOrDefault().OraHelyek.Where(x => x.Hetirend == orahely.Hetirend && x.Nap == orahely.Nap && x.Ora == orahely.Ora).SingleOrDefault();
                             if (csoporthely.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra)
                             {
                                 orahely.OraHelyStatusz = csoporthely.OraHelyStatusz;
@@ -291,7 +291,7 @@ namespace OrarendGenerator.Classes
         {
             foreach (Tanora tanora in Model.Tanorak.Where(x => x.Oraszam > 0))
             {
-                foreach (OraHely orahely in Model.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTipus.Tanora && x.HivEntitasID == tanora.HivID).SingleOrDefault().OraHelyek)
+                foreach (OraHely orahely in Model.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID).SingleOrDefault().OraHelyek)
                 {
                     // A slot with no room id set gets one from TeremSearch. Otherwise the slot's
                     // own room is kept.
@@ -336,7 +336,7 @@ namespace OrarendGenerator.Classes
                                         // is picked, from a remaining group and with a teacher not
                                         // yet used. When none exists, First throws and the empty
                                         // catch lets the stop test end the loop.
-                                        Tanora lehetsegestan = Model.Tanorak.Where(x => x.Oraszam > 0.5 && lehetsegescsoportok.Any(y => y.HivID == x.HivCsoportID) && !tanarok.Contains(x.HivPedagogusID)).OrderByDescending(x => Model.OrarendiTablak.Where(y => y.HivEntitasID == x.HivID && y.EntitasTipus == EntitasTipus.Tanora).Single().Prioritas).First();
+                                        Tanora lehetsegestan = Model.Tanorak.Where(x => x.Oraszam > 0.5 && lehetsegescsoportok.Any(y => y.HivID == x.HivCsoportID) && !tanarok.Contains(x.HivPedagogusID)).OrderByDescending(x => Model.OrarendiTablak.Where(y => y.HivEntitasID == x.HivID && y.EntitasTipus == (int)OrarendTipusEnum.Tanora).Single().Prioritas).First();
                                         Int32 lehetoteremid = TeremSearch(Model, lehetsegestan, akthetirend, aktnap, aktora);
                                         // A room id of 0 means no room was found, so the group
                                         // stays unplaced and counts toward stopping.
@@ -351,14 +351,14 @@ namespace OrarendGenerator.Classes
                                 }
                                 // Lessons of the placed groups taught by other teachers get +100,
                                 // so they are placed earlier later on.
-                                foreach (OrarendiTabla ot in Model.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTipus.Tanora).Where(x => Model.Tanorak.Where(y => y.HivID == x.HivEntitasID && (csoportok.Contains(y.HivCsoportID) && !tanarok.Contains(y.HivPedagogusID))).Any()))
+                                foreach (OrarendiTabla ot in Model.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora).Where(x => Model.Tanorak.Where(y => y.HivID == x.HivEntitasID && (csoportok.Contains(y.HivCsoportID) && !tanarok.Contains(y.HivPedagogusID))).Any()))
                                 {
                                     ot.ExtraPrioritas += 100;
                                 }
                                 // Lessons of the placed groups whose teachers were used here give
                                 // back 50. This applies only when their extra value is above 50,
                                 // so it stays positive.
-                                foreach (OrarendiTabla add in Model.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTipus.Tanora && x.ExtraPrioritas > 50).Where(x => Model.Tanorak.Where(y => y.HivID == x.HivEntitasID && (csoportok.Contains(y.HivCsoportID) && tanarok.Contains(y.HivPedagogusID))).Any()))
+                                foreach (OrarendiTabla add in Model.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.ExtraPrioritas > 50).Where(x => Model.Tanorak.Where(y => y.HivID == x.HivEntitasID && (csoportok.Contains(y.HivCsoportID) && tanarok.Contains(y.HivPedagogusID))).Any()))
                                 {
                                     add.ExtraPrioritas -= 50;
                                 }
@@ -380,7 +380,7 @@ namespace OrarendGenerator.Classes
             // empty, and nothing turns it back.
             foreach (Tanora tanora in Model.Tanorak.Where(x => x.Oraszam > 0.0))
             {
-                foreach (OraHely orahely in Model.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTipus.Tanora && x.HivEntitasID == tanora.HivID).SingleOrDefault().OraHelyek)
+                foreach (OraHely orahely in Model.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID).SingleOrDefault().OraHelyek)
                 {
                     if (orahely.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra)
                     {

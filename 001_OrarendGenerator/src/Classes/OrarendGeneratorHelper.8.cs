@@ -133,21 +133,21 @@ namespace OrarendGenerator.Classes
                         // The grid is copied from the original lesson's Teacher- or Class-type
                         // table and re-keyed to the new lesson. Single throws if there is none or
                         // more than one.
-                        OrarendiTabla OrarendiTabla1 = new OrarendiTabla(Model.OrarendiTablak.Where(x => x.EntitasTipus == OrarendTipusKod.Teacher || x.EntitasTipus == OrarendTipusKod.Class).Where(x => x.HivEntitasID == _tanora1.HivID).Single());
+                        OrarendiTabla OrarendiTabla1 = new OrarendiTabla(Model.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora || x.EntitasTipus == (int)OrarendTipusEnum.Ures).Where(x => x.HivEntitasID == _tanora1.HivID).Single());
                         OrarendiTabla1.HivEntitasID = tanora1.HivID;
                         Model.AddOrarendiTabla(OrarendiTabla1);
 
-                        OrarendiTabla OrarendiTabla2 = new OrarendiTabla(Model.OrarendiTablak.Where(x => x.EntitasTipus == OrarendTipusKod.Teacher || x.EntitasTipus == OrarendTipusKod.Class).Where(x => x.HivEntitasID == _tanora2.HivID).Single());
+                        OrarendiTabla OrarendiTabla2 = new OrarendiTabla(Model.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora || x.EntitasTipus == (int)OrarendTipusEnum.Ures).Where(x => x.HivEntitasID == _tanora2.HivID).Single());
                         OrarendiTabla2.HivEntitasID = tanora2.HivID;
                         Model.AddOrarendiTabla(OrarendiTabla2);
 
                         // Each new group starts from a copy of its source group's Group grid, so
                         // slots already blocked stay blocked.
-                        OrarendiTabla CsOrarendiTabla1 = new OrarendiTabla(Model.OrarendiTablak.Where(x => x.EntitasTipus == OrarendTipusKod.Group).Where(x => x.HivEntitasID == csoport1.HivID).Single());
+                        OrarendiTabla CsOrarendiTabla1 = new OrarendiTabla(Model.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Csoport).Where(x => x.HivEntitasID == csoport1.HivID).Single());
                         CsOrarendiTabla1.HivEntitasID = csoport_1.HivID;
                         Model.AddOrarendiTabla(CsOrarendiTabla1);
 
-                        OrarendiTabla CsOrarendiTabla2 = new OrarendiTabla(Model.OrarendiTablak.Where(x => x.EntitasTipus == OrarendTipusKod.Group).Where(x => x.HivEntitasID == csoport2.HivID).Single());
+                        OrarendiTabla CsOrarendiTabla2 = new OrarendiTabla(Model.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Csoport).Where(x => x.HivEntitasID == csoport2.HivID).Single());
                         CsOrarendiTabla2.HivEntitasID = csoport_2.HivID;
                         Model.AddOrarendiTabla(CsOrarendiTabla2);
 
@@ -195,7 +195,7 @@ namespace OrarendGenerator.Classes
         /// </summary>
         private bool NincsKotelezoOrahely(Generator Model)
         {
-            foreach (OrarendiTabla azt in Model.OrarendiTablak.Where(x => x.EntitasTipus == OrarendTipusKod.Osztaly).Where(x => Model.Osztalyok.Where(y => y.Aktiv && y.HivID == x.HivEntitasID).Any()))
+            foreach (OrarendiTabla azt in Model.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Osztaly).Where(x => Model.Osztalyok.Where(y => y.Aktiv && y.HivID == x.HivEntitasID).Any()))
             {
                 if (azt.OraHelyek.Where(x => x.Hetirend == 0 && x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KotelezoOra).Count() > 0) return false;
             }
@@ -218,7 +218,7 @@ namespace OrarendGenerator.Classes
                 if (
                     OG.OrarendiTablak
                     .Where(x => x.HivEntitasID == teremid)
-                    .Where(x => x.EntitasTipus == OrarendTipusKod.Room).Single().OraHelyek
+                    .Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Terem).Single().OraHelyek
                     .Where(y => y.Hetirend == Hetirend && y.Nap == Nap && y.Ora == Ora)
                     .Single().OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.LehetsegesOra
                     ) return teremid;
@@ -228,7 +228,7 @@ namespace OrarendGenerator.Classes
                 if (
                     OG.OrarendiTablak
                     .Where(x => x.HivEntitasID == teremid)
-                    .Where(x => x.EntitasTipus == OrarendTipusKod.Room).Single().OraHelyek
+                    .Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Terem).Single().OraHelyek
                     .Where(y => y.Hetirend == Hetirend && y.Nap == Nap && y.Ora == Ora)
                     .Single().OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra1
                     ) return teremid;
@@ -238,7 +238,7 @@ namespace OrarendGenerator.Classes
                 if (
                     OG.OrarendiTablak
                     .Where(x => x.HivEntitasID == teremid)
-                    .Where(x => x.EntitasTipus == OrarendTipusKod.Room).Single().OraHelyek
+                    .Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Terem).Single().OraHelyek
                     .Where(y => y.Hetirend == Hetirend && y.Nap == Nap && y.Ora == Ora)
                     .Single().OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra2
                     ) return teremid;
@@ -248,7 +248,7 @@ namespace OrarendGenerator.Classes
                 if (
                     OG.OrarendiTablak
                     .Where(x => x.HivEntitasID == teremid)
-                    .Where(x => x.EntitasTipus == OrarendTipusKod.Room).Single().OraHelyek
+                    .Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Terem).Single().OraHelyek
                     .Where(y => y.Hetirend == Hetirend && y.Nap == Nap && y.Ora == Ora)
                     .Single().OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra3
                     ) return teremid;
@@ -258,7 +258,7 @@ namespace OrarendGenerator.Classes
                 if (
                     OG.OrarendiTablak
                     .Where(x => x.HivEntitasID == teremid)
-                    .Where(x => x.EntitasTipus == OrarendTipusKod.Room).Single().OraHelyek
+                    .Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Terem).Single().OraHelyek
                     .Where(y => y.Hetirend == Hetirend && y.Nap == Nap && y.Ora == Ora)
                     .Single().OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra4
                     ) return teremid;
@@ -268,7 +268,7 @@ namespace OrarendGenerator.Classes
                 if (
                     OG.OrarendiTablak
                     .Where(x => x.HivEntitasID == teremid)
-                    .Where(x => x.EntitasTipus == OrarendTipusKod.Room).Single().OraHelyek
+                    .Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Terem).Single().OraHelyek
                     .Where(y => y.Hetirend == Hetirend && y.Nap == Nap && y.Ora == Ora)
                     .Single().OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra5
                     ) return teremid;
@@ -280,7 +280,7 @@ namespace OrarendGenerator.Classes
                 Terem terem = OG.Termek.Where(x => x.HivID == teremid).Single();
                 var teremstatusz = OG.OrarendiTablak
                     .Where(x => x.HivEntitasID == teremid)
-                    .Where(x => x.EntitasTipus == OrarendTipusKod.Room).Single().OraHelyek
+                    .Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Terem).Single().OraHelyek
                     .Where(y => y.Hetirend == Hetirend && y.Nap == Nap && y.Ora == Ora)
                     .Single().OraHelyStatusz;
             }
@@ -296,7 +296,7 @@ namespace OrarendGenerator.Classes
             // lookup.
             if (teremId == 0) return false;
             OraHely oraHely = OG.OrarendiTablak
-                    .Where(x => x.HivEntitasID == teremId).Single(x => x.EntitasTipus == OrarendTipusKod.Room).OraHelyek
+                    .Where(x => x.HivEntitasID == teremId).Single(x => x.EntitasTipus == (int)OrarendTipusEnum.Terem).OraHelyek
                     .Single(x => x.Nap == Nap && x.Ora == Ora && x.Hetirend == Hetirend);
             if (oraHely.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KotelezoOra) return true;
             if (oraHely.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.LehetsegesOra) return true;
@@ -421,7 +421,7 @@ namespace OrarendGenerator.Classes
 
         private List<int> AddTeremByTantargy(Generator OG, Tanora tanora, List<int> list)
         {
-            foreach (TantargyTerem adat in OG.TantargyTermek.Where(x => x.HivTantargyID == tanora.HivTantargyID))
+            foreach (TantargyTerem adat in OG.TantargyTermek.Where(x => x.TantargyID == tanora.HivTantargyID))
             {
                 Terem terem = OG.Termek.Where(x => x.HivID == adat.TeremID).Single();
                 // Same capacity rule as the remaining-rooms pass. Here the room must exist exactly
@@ -433,7 +433,7 @@ namespace OrarendGenerator.Classes
         }
         private List<int> AddTeremByPedagogus(Generator OG, Tanora tanora, List<int> list)
         {
-            foreach (PedagogusTermek adat in OG.PedagogusTermek.Where(x => x.HivPedagogusID == tanora.HivPedagogusID))
+            foreach (PedagogusTermek adat in OG.PedagogusTermek.Where(x => x.PedagogusID == tanora.HivPedagogusID))
             {
                 Terem terem = OG.Termek.Where(x => x.HivID == adat.TeremID).Single();
                 if (terem.Letszam == 0 || !(terem.Letszam < tanora.Letszam))
@@ -443,7 +443,7 @@ namespace OrarendGenerator.Classes
         }
         private List<int> AddTeremByOsztaly(Generator OG, Tanora tanora, List<int> list)
         {
-            foreach (OsztalyTerem adat in OG.OsztalyTermek.Where(x => x.HivOsztalyID == tanora.HivOsztalyID))
+            foreach (OsztalyTerem adat in OG.OsztalyTermek.Where(x => x.OsztalyID == tanora.HivOsztalyID))
             {
                 Terem terem = OG.Termek.Where(x => x.HivID == adat.TeremID).Single();
                 if (terem.Letszam == 0 || !(terem.Letszam < tanora.Letszam))
@@ -453,7 +453,7 @@ namespace OrarendGenerator.Classes
         }
         private List<int> AddTeremByCsoport(Generator OG, Tanora tanora, List<int> list)
         {
-            foreach (CsoportTerem adat in OG.CsoportTermek.Where(x => x.HivCsoportID == tanora.HivCsoportID))
+            foreach (CsoportTerem adat in OG.CsoportTermek.Where(x => x.CsoportID == tanora.HivCsoportID))
             {
                 Terem terem = OG.Termek.Where(x => x.HivID == adat.TeremID).Single();
                 if (terem.Letszam == 0 || !(terem.Letszam < tanora.Letszam))
@@ -463,8 +463,8 @@ namespace OrarendGenerator.Classes
         }
         private List<int> AddTeremByTantargyfelosztas(Generator OG, Tanora tanora, List<int> list)
         {
-            Tantargyfelosztas ttf = OG.Tantargyfelosztasok.Where(x => x.HivCsoportID == tanora.HivCsoportID && x.HivOsztalyID == tanora.HivOsztalyID && x.HivTantargyID == tanora.HivTantargyID && x.HivTanarID == tanora.HivPedagogusID).Single();
-            foreach (TantargyfelosztasTermek adat in OG.TantargyfelosztasTermek.Where(x => x.HivTantargyfelosztasID == ttf.HivID))
+            Tantargyfelosztas ttf = OG.Tantargyfelosztasok.Where(x => x.CsoportID == tanora.HivCsoportID && x.OsztalyID == tanora.HivOsztalyID && x.TantargyID == tanora.HivTantargyID && x.PedagogusID == tanora.HivPedagogusID).Single();
+            foreach (TantargyfelosztasTermek adat in OG.TantargyfelosztasTermek.Where(x => x.TantargyfelosztasID == ttf.HivID))
             {
                 Terem terem = OG.Termek.Where(x => x.HivID == adat.TeremID).Single();
                 if (terem.Letszam == 0 || !(terem.Letszam < tanora.Letszam))

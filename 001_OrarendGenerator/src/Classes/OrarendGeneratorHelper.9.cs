@@ -16,6 +16,32 @@ namespace OrarendGenerator.Classes
 		/// retries. The method only ever returns a Generator, and errors are reported through
 		/// SzabalyList entries.
 		/// </summary>
+		/// <summary>
+		/// A table is kept only if its owner is among the model's entities of that type; code 1
+		/// is a placed lesson's table.
+		/// </summary>
+		private bool VeglegesTablakTisztazasa(OrarendiTabla tabla, Generator g)
+		{
+			switch (tabla.EntitasTipus)
+			{
+				case (int)OrarendTipusEnum.Tanora:
+				case (int)OrarendTipusEnum.Ures:
+					return g.Tanorak.Any(y => y.HivID == tabla.HivEntitasID);
+				case (int)OrarendTipusEnum.Pedagogus:
+					return g.Pedagogusok.Any(y => y.HivID == tabla.HivEntitasID);
+				case (int)OrarendTipusEnum.Tantargy:
+					return g.Tantargyak.Any(y => y.HivID == tabla.HivEntitasID);
+				case (int)OrarendTipusEnum.Csoport:
+					return g.Csoportok.Any(y => y.HivID == tabla.HivEntitasID);
+				case (int)OrarendTipusEnum.Osztaly:
+					return g.Osztalyok.Any(y => y.HivID == tabla.HivEntitasID);
+				case (int)OrarendTipusEnum.Terem:
+					return g.Termek.Any(y => y.HivID == tabla.HivEntitasID);
+				default:
+					return false;
+			}
+		}
+
 		public Generator OrarendGeneralas(Generator bemenet)
 		{
 			// This is reset on the input itself, so the copy made next and every error path that
@@ -74,7 +100,7 @@ namespace OrarendGenerator.Classes
 				// A teacher table at 900000 or above counts as having no possible slot because of
 				// pre-booked lessons. Every such lesson is reported, and then generation stops
 				// before any placement.
-				foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTypeEnum.Tanar && x.Prioritas >= 900000).OrderByDescending(x => x.Prioritas))
+				foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.Prioritas >= 900000).OrderByDescending(x => x.Prioritas))
 				{
 					biztosmegorok = true;
 					kimenet.SzabalyList = kimenet.SzabalyList.Select(x => x).ToList();
@@ -146,7 +172,7 @@ namespace OrarendGenerator.Classes
 						{
 							// First, each class's mandatory slots that are still empty are offered
 							// to SwitcherForSpace, which can swap lessons using elozo.
-							foreach (var xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTypeEnum.Osztaly).Where(x => x.OraHelyek.Count(y => y.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KotelezoOra && y.Hetirend == 0) > 0))
+							foreach (var xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Osztaly).Where(x => x.OraHelyek.Count(y => y.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KotelezoOra && y.Hetirend == 0) > 0))
 							{
 								foreach (OraHely xoh in xtabla.OraHelyek.Where(x => x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KotelezoOra))
 								{
@@ -162,7 +188,7 @@ namespace OrarendGenerator.Classes
 								break;
 							}
 
-							foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTypeEnum.Osztaly))
+							foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Osztaly))
 							{
 
 								if (xtabla.OraHelyek.Any(x => x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KotelezoOra))
@@ -172,7 +198,7 @@ namespace OrarendGenerator.Classes
 										// Slots still mandatory get StatuszPrioritas +1000 in
 										// manualis, not in kimenet. The restart at kimenet = new
 										// Generator(manualis) then picks up the boost.
-										foreach (OraHely xohp in manualis.OrarendiTablak.Single(x => x.HivID == xtabla.HivID && x.EntitasTipus == EntitasTypeEnum.Osztaly).OraHelyek.Where(x => xoh.Nap == x.Nap && xoh.Ora == x.Ora))
+										foreach (OraHely xohp in manualis.OrarendiTablak.Single(x => x.HivID == xtabla.HivID && x.EntitasTipus == (int)OrarendTipusEnum.Osztaly).OraHelyek.Where(x => xoh.Nap == x.Nap && xoh.Ora == x.Ora))
 										{
 											xohp.StatuszPrioritas += 1000;
 										}
@@ -212,12 +238,12 @@ namespace OrarendGenerator.Classes
 				{
 					// FirstOrDefault gives null when there are no teacher tables. The lookup below
 					// then throws and ends in the generic failure without a code.
-					tabla = kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTypeEnum.Tanar).OrderByDescending(x => x.Prioritas).FirstOrDefault();
+					tabla = kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora).OrderByDescending(x => x.Prioritas).FirstOrDefault();
 
 					// Single requires exactly one matching lesson for the chosen table. Zero or
 					// several throw and end generation with a failure.
 					tanora = kimenet.Tanorak
-					   .Where(x => (x.Tipus.Oraszam_Tipus.KotelezoHely || x.Oraszam < 1 && x.Oraszam > 0) && ((x.HivOsztalyID == tabla.HivEntitasID && tabla.OraHelyek.Any(y => x.Tipus.Nap == y.Nap && x.Tipus.Ora == y.Ora)) || (x.HivCsoportID > 0 && kimenet.Csoportok.Single(y => y.HivID == x.HivCsoportID).Osztalyok.Count(z => z.HivOsztalyID == tabla.HivEntitasID) == 1 && tabla.OraHelyek.Any(y => x.Tipus.Nap == y.Nap && x.Tipus.Ora == y.Ora))))
+					   .Where(x => x.HivID == tabla.HivEntitasID)
 					   .Single();
 
 					// Right after a restore from manualis2, one pass skips re-saving it, so the
@@ -259,11 +285,11 @@ namespace OrarendGenerator.Classes
 									kimenet.Kesz = true;
 									break;
 								}
-								foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTypeEnum.Terem))
+								foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Terem))
 								{
 									elozo.OrarendiTablak.Where(x => x.HivID == xtabla.HivID).FirstOrDefault().ExtraPrioritas += 500000;
 								}
-								foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTypeEnum.Tanar))
+								foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora))
 								{
 									elozo.OrarendiTablak.Where(x => x.HivID == xtabla.HivID).FirstOrDefault().ExtraPrioritas += 1000;
 								}
@@ -336,11 +362,11 @@ namespace OrarendGenerator.Classes
 							// goes to manualis.
 							if (loepteto < 3)
 							{
-								foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTypeEnum.Osztaly))
+								foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Osztaly))
 								{
 									manualis2.OrarendiTablak.Where(x => x.HivID == xtabla.HivID).FirstOrDefault().ExtraPrioritas += 10000;
 								}
-								foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTypeEnum.Tanar))
+								foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora))
 								{
 									manualis.OrarendiTablak.Where(x => x.HivID == xtabla.HivID).FirstOrDefault().ExtraPrioritas += 10000;
 								}
@@ -350,7 +376,7 @@ namespace OrarendGenerator.Classes
 							}
 							else
 							{
-								foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTypeEnum.Csoport))
+								foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Csoport))
 								{
 									manualis.OrarendiTablak.Where(x => x.HivID == xtabla.HivID).FirstOrDefault().ExtraPrioritas += 10000;
 								}
@@ -397,7 +423,7 @@ namespace OrarendGenerator.Classes
 									kimenet = TanoraOrahelyFrissites(kimenet);
 									kimenet = PrioritasSzamolo(kimenet);
 									PrioritasTabla = TablaPrioritasSzamolo(PrioritasTabla, kimenet);
-									lehetsegescsoportok = kimenet.Csoportok.Where(x => x.Aktiv && csoportok.All(y => y != x.HivID) && x.DisztinktCsopID > 0 && kimenet.Csoportok.Single(y => x.DisztinktCsopID == y.HivID).Csoportok.Any(y => y.HivID == csoport.HivID)).ToList();
+									lehetsegescsoportok = kimenet.Csoportok.Where(x => x.Aktiv && csoportok.All(y => y != x.HivID) && x.DisztinktCsopID > 0 && x.DisztinktCsopID == csoport.DisztinktCsopID).ToList();
 
 									if (lehetsegescsoportok.Count() == 0)
 									{
@@ -416,7 +442,7 @@ namespace OrarendGenerator.Classes
 										// First throws when no sibling lesson qualifies. The empty
 										// catch ignores that, and the count check then ends the
 										// loop.
-										Tanora distincttanora = kimenet.Tanorak.Where(x => x.HivCsoportID > 0 && lehetsegescsoportok.Any(y => y.HivID == x.HivCsoportID) && !tanarok.Contains(x.HivPedagogusID) && !csoportok.Contains(x.HivCsoportID)).OrderByDescending(x => x.Prioritas).First();
+										Tanora distincttanora = kimenet.Tanorak.Where(x => x.HivCsoportID > 0 && lehetsegescsoportok.Any(y => y.HivID == x.HivCsoportID) && !tanarok.Contains(x.HivPedagogusID) && !csoportok.Contains(x.HivCsoportID)).OrderByDescending(x => kimenet.OrarendiTablak.Single(y => (y.EntitasTipus == (int)OrarendTipusEnum.Tanora || y.EntitasTipus == (int)OrarendTipusEnum.Ures) && y.HivEntitasID == x.HivID).Prioritas).First();
 										Terem = TeremSearch(kimenet, distincttanora, HetirendId, NapId, OraId);
 										if (Terem > 0)
 										{
@@ -482,11 +508,11 @@ namespace OrarendGenerator.Classes
 							}
 							if (loepteto < 3)
 							{
-								foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTypeEnum.Terem))
+								foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Terem))
 								{
 									manualis2.OrarendiTablak.Where(x => x.HivID == xtabla.HivID).FirstOrDefault().ExtraPrioritas += 100000;
 								}
-								foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTypeEnum.Tanar))
+								foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora))
 								{
 									manualis.OrarendiTablak.Where(x => x.HivID == xtabla.HivID).FirstOrDefault().ExtraPrioritas += 100000;
 								}
@@ -496,7 +522,7 @@ namespace OrarendGenerator.Classes
 							}
 							else
 							{
-								foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTypeEnum.Csoport))
+								foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Csoport))
 								{
 									manualis.OrarendiTablak.Where(x => x.HivID == xtabla.HivID).FirstOrDefault().ExtraPrioritas += 100000;
 								}
@@ -527,7 +553,7 @@ namespace OrarendGenerator.Classes
 									kimenet = TanoraOrahelyFrissites(kimenet);
 									kimenet = PrioritasSzamolo(kimenet);
 									PrioritasTabla = TablaPrioritasSzamolo(PrioritasTabla, kimenet);
-									lehetsegescsoportok = kimenet.Csoportok.Where(x => x.Aktiv && csoportok.All(y => y != x.HivID) && x.DisztinktCsopID > 0 && kimenet.Csoportok.Single(y => x.DisztinktCsopID == y.HivID).Csoportok.Any(y => y.HivID == csoport.HivID)).ToList();
+									lehetsegescsoportok = kimenet.Csoportok.Where(x => x.Aktiv && csoportok.All(y => y != x.HivID) && x.DisztinktCsopID > 0 && x.DisztinktCsopID == csoport.DisztinktCsopID).ToList();
 
 									if (lehetsegescsoportok.Count() == 0)
 									{
@@ -543,7 +569,7 @@ namespace OrarendGenerator.Classes
 
 									try
 									{
-										Tanora distincttanora = kimenet.Tanorak.Where(x => x.HivCsoportID > 0 && lehetsegescsoportok.Any(y => y.HivID == x.HivCsoportID) && !tanarok.Contains(x.HivPedagogusID) && !csoportok.Contains(x.HivCsoportID)).OrderByDescending(x => x.Prioritas).First();
+										Tanora distincttanora = kimenet.Tanorak.Where(x => x.HivCsoportID > 0 && lehetsegescsoportok.Any(y => y.HivID == x.HivCsoportID) && !tanarok.Contains(x.HivPedagogusID) && !csoportok.Contains(x.HivCsoportID)).OrderByDescending(x => kimenet.OrarendiTablak.Single(y => (y.EntitasTipus == (int)OrarendTipusEnum.Tanora || y.EntitasTipus == (int)OrarendTipusEnum.Ures) && y.HivEntitasID == x.HivID).Prioritas).First();
 										Terem = TeremSearch(kimenet, distincttanora, HetirendId, NapId, OraId);
 										if (Terem > 0)
 										{
@@ -564,11 +590,11 @@ namespace OrarendGenerator.Classes
 								// After a distinct-group fill, all teachers gain 100 and all
 								// groups lose 50 on the live state, so later picks lean toward
 								// teacher tables.
-								foreach (var elsodleges in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTypeEnum.Tanar))
+								foreach (var elsodleges in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora))
 								{
 									elsodleges.ExtraPrioritas += 100;
 								}
-								foreach (var kovetkezo in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTypeEnum.Csoport))
+								foreach (var kovetkezo in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Csoport))
 								{
 									kovetkezo.ExtraPrioritas -= 50;
 								}
@@ -612,8 +638,8 @@ namespace OrarendGenerator.Classes
 
 							try
 							{
-								// Only the first guess uses GetNapOraHetirend. The retries fall
-								// back to GetNapOraHetirendEgy.
+								// The first guess and the retries use GetNapOraHetirend, the retries
+								// skipping the slots already tried.
 								hova = new List<Tuple<int, int, int>>() { GetNapOraHetirend(kimenet, tanora, PrioritasTabla, null) };
 								NapId = hova.Last().Item1;
 								OraId = hova.Last().Item2;
@@ -621,7 +647,7 @@ namespace OrarendGenerator.Classes
 								Terem = TeremSearch(kimenet, tanora, HetirendId, NapId, OraId);
 								while (Terem == 0)
 								{
-									hova.Add(GetNapOraHetirendEgy(kimenet, tanora, PrioritasTabla, hova));
+									hova.Add(GetNapOraHetirend(kimenet, tanora, PrioritasTabla, hova));
 									NapId = hova.Last().Item1;
 									OraId = hova.Last().Item2;
 									HetirendId = hova.Last().Item3;
@@ -637,17 +663,17 @@ namespace OrarendGenerator.Classes
 									kimenet.FinishedPartially = true;
 									kimenet.FinishedPercentage = Convert.ToInt32(eddigi2);
 									kimenet.Kesz = true;
-									// Inside the resz loop, break and continue act on that loop,
-									// not on the outer generation loop.
+									// Inside the resz loop, break leaves only that loop; the check
+									// after it ends the generation loop too.
 									break;
 								}
 								if (loepteto < 3)
 								{
-									foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTypeEnum.Terem))
+									foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Terem))
 									{
 										manualis2.OrarendiTablak.Where(x => x.HivID == xtabla.HivID).FirstOrDefault().ExtraPrioritas += 100000;
 									}
-									foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTypeEnum.Tanar))
+									foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora))
 									{
 										manualis.OrarendiTablak.Where(x => x.HivID == xtabla.HivID).FirstOrDefault().ExtraPrioritas += 100000;
 									}
@@ -657,7 +683,7 @@ namespace OrarendGenerator.Classes
 								}
 								else
 								{
-									foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTypeEnum.Csoport))
+									foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Csoport))
 									{
 										manualis.OrarendiTablak.Where(x => x.HivID == xtabla.HivID).FirstOrDefault().ExtraPrioritas += 100000;
 									}
@@ -667,7 +693,7 @@ namespace OrarendGenerator.Classes
 								if (oraszamOsszesen < korabbiOraszam)
 									korabbiOraszam = oraszamOsszesen;
 								Futtatasszam++;
-								continue;
+								break;
 							}
 
 							kimenet = TanoraAdatokBetetel(kimenet, tanora.HivID, NapId, OraId, HetirendId, Terem);
@@ -678,17 +704,19 @@ namespace OrarendGenerator.Classes
 							// into the same day and period. It uses the rotation recorded in that
 							// lesson's own teacher table, and the room search result is written
 							// unchecked.
-							foreach (Tanora masiktanora in kimenet.Tanorak.Where(x => x.Oraszam % 1 != 0 && x.Oraszam > 0).Where(x => x.Tipus.Nap == 0 && x.Tipus.Ora == 0))
+							foreach (Tanora masiktanora in kimenet.Tanorak.Where(x => x.Oraszam % 1 != 0 && x.Oraszam > 0))
 							{
 
-								var hetir = kimenet.OrarendiTablak.Single(y => y.EntitasTipus == EntitasTypeEnum.Tanar && y.HivEntitasID == masiktanora.HivID).OraHelyek.Where(x => x.Nap == NapId && x.Ora == OraId).Single().Hetirend;
+								var hetir = kimenet.OrarendiTablak.Single(y => y.EntitasTipus == (int)OrarendTipusEnum.Tanora && y.HivEntitasID == masiktanora.HivID).OraHelyek.Where(x => x.Nap == NapId && x.Ora == OraId && x.Hetirend == HetirendId).Single().Hetirend;
 								Terem = TeremSearch(kimenet, masiktanora, hetir, NapId, OraId);
 
 								kimenet = TanoraAdatokBetetel(kimenet, masiktanora.HivID, NapId, OraId, hetir, Terem);
 
-								kimenet.AddLog("Tanóra: " + kimenet.TanoraNeve(masiktanora.HivID, NapId, OraId, hetir, OrarendTipusEnum.Tanora) + " / Nap: " + NapId + " / Ora:" + OraId + " / Hetirend: " + HetirendId + " / TeremId: " + Terem);
+								kimenet.AddLog("Tanóra: " + kimenet.TanoraNeve(masiktanora.HivID, NapId, OraId, hetir, OrarendTipusEnum.Tanora) + " / Nap: " + NapId + " / Ora:" + OraId + " / Hetirend: " + hetir + " / TeremId: " + Terem);
 							}
 						}
+						if (kimenet.Kesz)
+							break;
 					}
 				}
 				catch

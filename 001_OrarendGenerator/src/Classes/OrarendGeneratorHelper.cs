@@ -27,13 +27,13 @@
                 Model = TanoraOrahelyFrissites(Model);
                 Model = FastForwardTiering(Model);
 
-                if (Model.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTipus.Tanora).Count() == 0)
+                if (Model.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora).Count() == 0)
                     break;
 
                 // OrderByDescending followed by First picks one of the tables with the highest
                 // priority. When several share that priority, their order in OrarendiTablak
                 // decides which one is placed first.
-                OrarendiTabla tabla = Model.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTipus.Tanora).OrderByDescending(x => x.Prioritas).First();
+                OrarendiTabla tabla = Model.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora).OrderByDescending(x => x.Prioritas).First();
 
                 // Priority 0 marks lessons that have no tier left to place them by, so the loop
                 // ends here and leaves them unplaced.
@@ -104,7 +104,7 @@
             // A lesson qualifies when its group is the one group with this DisztinktCsopID and a
             // matching HivID, and its Oraszam equals the picked lesson's.
             IEnumerable<Tanora> tanorak = Model.Tanorak.Where(x => x.Oraszam == tanora.Oraszam && Model.Csoportok.Where(y => y.DisztinktCsopID == dcsid && y.HivID == x.HivCsoportID).Count() == 1);                
-            IEnumerable<OrarendiTabla> tablak = Model.OrarendiTablak.Where(x => x.EntitasTipus == EntitasTipus.Tanora && tanorak.Where(y => y.HivID == x.HivEntitasID).Count() == 1);
+            IEnumerable<OrarendiTabla> tablak = Model.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && tanorak.Where(y => y.HivID == x.HivEntitasID).Count() == 1);
 
             bool ok = false;
             foreach (OraHely oh in tabla.OraHelyek.Where(x => x.Hetirend == 0).Where(x => x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KotelezoOra || x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.LehetsegesOra))
@@ -124,8 +124,8 @@
                     {
                         // A room is searched for each parallel lesson separately, so the groups
                         // may end up in different rooms in the same slot.
-                        int tipus = TeremSearch(Model, t, TeremSearchTipus.ElsodlegesTerem, oh.Nap, oh.Ora);
-                        Model = TanoraAdatokBetetel(Model, t.HivID, oh.Nap, oh.Ora, EgyezikVmiVel.Type.Ora, tipus);
+                        int tipus = TeremSearch(Model, t, 0, oh.Nap, oh.Ora);
+                        Model = TanoraAdatokBetetel(Model, t.HivID, oh.Nap, oh.Ora, 0, tipus);
                     }
 
                     // The slot is made final once every parallel lesson has been placed in it.
@@ -145,8 +145,8 @@
             int tipus;
             foreach (OraHely oh in tabla.OraHelyek.Where(x => x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KotelezoOra || x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.LehetsegesOra))
             {
-                tipus = TeremSearch(Model, tanora, TeremSearchTipus.ElsodlegesTerem, oh.Nap, oh.Ora);
-                Model = TanoraAdatokBetetel(Model, tanora.HivID, oh.Nap, oh.Ora, EgyezikVmiVel.Type.Ora, tipus);
+                tipus = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
+                Model = TanoraAdatokBetetel(Model, tanora.HivID, oh.Nap, oh.Ora, 0, tipus);
                 oh.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.VeglegesOra;
             }
 
@@ -177,13 +177,13 @@
                 int tipus = 0;
                 // TeremGood is asked about the second period, Ora + 1. The search runs while no
                 // room type has been found and that period is not yet good.
-                while (tipus == 0 && !TeremGood(Model, EgyezikVmiVel.Type.Ora, ii, oh.Ora + 1, tipus))
+                while (tipus == 0 && !TeremGood(Model, 0, ii, oh.Ora + 1, tipus))
                 {
-                    tipus = TeremSearch(Model, tanora, TeremSearchTipus.ElsodlegesTerem, oh.Nap, oh.Ora);
+                    tipus = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
                 }
 
-                Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora, EgyezikVmiVel.Type.Ora, tipus);
-                Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora + 1, EgyezikVmiVel.Type.Ora, tipus);
+                Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora, 0, tipus);
+                Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora + 1, 0, tipus);
                 oh.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.VeglegesOra;
                 // Single() throws unless the period after the chosen slot exists exactly once in
                 // this table for that day.
@@ -199,13 +199,13 @@
                     Tanora t = Model.Tanorak.Where(x => x.HivCsoportID == dcs.HivID).First();
                                                
                     tipus = 0;
-                    while (tipus == 0 && !TeremGood(Model, EgyezikVmiVel.Type.Ora, ii, oh.Ora + 1, tipus))
+                    while (tipus == 0 && !TeremGood(Model, 0, ii, oh.Ora + 1, tipus))
                     {
-                        tipus = TeremSearch(Model, tanora, TeremSearchTipus.ElsodlegesTerem, oh.Nap, oh.Ora);
+                        tipus = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
                     }
 
-                    Model = TanoraAdatokBetetel(Model, t.HivID, ii, oh.Ora, EgyezikVmiVel.Type.Ora, tipus);
-                    Model = TanoraAdatokBetetel(Model, t.HivID, ii, oh.Ora + 1, EgyezikVmiVel.Type.Ora, tipus);
+                    Model = TanoraAdatokBetetel(Model, t.HivID, ii, oh.Ora, 0, tipus);
+                    Model = TanoraAdatokBetetel(Model, t.HivID, ii, oh.Ora + 1, 0, tipus);
                 }
             }
 
@@ -233,13 +233,13 @@
                 }
 
                 int tipus = 0;
-                while (tipus == 0 && !TeremGood(Model, EgyezikVmiVel.Type.Ora, ii, oh.Ora + 1, tipus))
+                while (tipus == 0 && !TeremGood(Model, 0, ii, oh.Ora + 1, tipus))
                 {
-                    tipus = TeremSearch(Model, tanora, TeremSearchTipus.ElsodlegesTerem, oh.Nap, oh.Ora);
+                    tipus = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
                 }
 
-                Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora, EgyezikVmiVel.Type.Ora, tipus);
-                Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora + 1, EgyezikVmiVel.Type.Ora, tipus);
+                Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora, 0, tipus);
+                Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora + 1, 0, tipus);
                 oh.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.VeglegesOra;
                 tabla.OraHelyek.Where(x => x.Nap == ii && x.Ora == oh.Ora + 1).Single().OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.VeglegesOra;
             }
@@ -271,13 +271,13 @@
                     }
 
                     int tipus = 0;
-                    while (tipus == 0 && !TeremGood(Model, EgyezikVmiVel.Type.Ora, ii, oh.Ora + 1, tipus))
+                    while (tipus == 0 && !TeremGood(Model, 0, ii, oh.Ora + 1, tipus))
                     {
-                        tipus = TeremSearch(Model, tanora, TeremSearchTipus.ElsodlegesTerem, oh.Nap, oh.Ora);
+                        tipus = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
                     }
 
-                    Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora, EgyezikVmiVel.Type.Ora, tipus);
-                    Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora + 1, EgyezikVmiVel.Type.Ora, tipus);
+                    Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora, 0, tipus);
+                    Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora + 1, 0, tipus);
                     // Counts down the remaining double periods. The parallel-group loop below
                     // decrements the same counter once for each group.
                     tanora.DuplaOraszam--;
@@ -291,13 +291,13 @@
                         Tanora t = Model.Tanorak.Where(x => x.HivCsoportID == dcs.HivID).First();
 
                         tipus = 0;
-                        while (tipus == 0 && !TeremGood(Model, EgyezikVmiVel.Type.Ora, ii, oh.Ora + 1, tipus))
+                        while (tipus == 0 && !TeremGood(Model, 0, ii, oh.Ora + 1, tipus))
                         {
-                            tipus = TeremSearch(Model, tanora, TeremSearchTipus.ElsodlegesTerem, oh.Nap, oh.Ora);
+                            tipus = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
                         }
 
-                        Model = TanoraAdatokBetetel(Model, t.HivID, ii, oh.Ora, EgyezikVmiVel.Type.Ora, tipus);
-                        Model = TanoraAdatokBetetel(Model, t.HivID, ii, oh.Ora + 1, EgyezikVmiVel.Type.Ora, tipus);
+                        Model = TanoraAdatokBetetel(Model, t.HivID, ii, oh.Ora, 0, tipus);
+                        Model = TanoraAdatokBetetel(Model, t.HivID, ii, oh.Ora + 1, 0, tipus);
                         tanora.DuplaOraszam--;
                     }
                 }
@@ -314,8 +314,8 @@
 
                     // In single mode only the first slot is made final. The parallel lessons are
                     // placed in it without changing any slot status.
-                    int tipus = TeremSearch(Model, tanora, TeremSearchTipus.ElsodlegesTerem, oh.Nap, oh.Ora);
-                    Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora, EgyezikVmiVel.Type.Ora, tipus);
+                    int tipus = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
+                    Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora, 0, tipus);
 
                     oh.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.VeglegesOra;
 
@@ -328,12 +328,12 @@
                         tipus = 0;
                         // The room loop still tests the next period, Ora + 1, even though only one
                         // period is placed here.
-                        while (tipus == 0 && !TeremGood(Model, EgyezikVmiVel.Type.Ora, ii, oh.Ora + 1, tipus))
+                        while (tipus == 0 && !TeremGood(Model, 0, ii, oh.Ora + 1, tipus))
                         {
-                            tipus = TeremSearch(Model, tanora, TeremSearchTipus.ElsodlegesTerem, oh.Nap, oh.Ora);
+                            tipus = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
                         }
 
-                        Model = TanoraAdatokBetetel(Model, t.HivID, ii, oh.Ora, EgyezikVmiVel.Type.Ora, tipus);
+                        Model = TanoraAdatokBetetel(Model, t.HivID, ii, oh.Ora, 0, tipus);
                     }
                 }
             }
@@ -362,13 +362,13 @@
                     }
 
                     int tipus = 0;
-                    while (tipus == 0 && !TeremGood(Model, EgyezikVmiVel.Type.Ora, ii, oh.Ora + 1, tipus))
+                    while (tipus == 0 && !TeremGood(Model, 0, ii, oh.Ora + 1, tipus))
                     {
-                        tipus = TeremSearch(Model, tanora, TeremSearchTipus.ElsodlegesTerem, oh.Nap, oh.Ora);
+                        tipus = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
                     }
 
-                    Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora, EgyezikVmiVel.Type.Ora, tipus);
-                    Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora + 1, EgyezikVmiVel.Type.Ora, tipus);
+                    Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora, 0, tipus);
+                    Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora + 1, 0, tipus);
                     tanora.DuplaOraszam--;
                     oh.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.VeglegesOra;
                     tabla.OraHelyek.Where(x => x.Nap == ii && x.Ora == oh.Ora + 1).Single().OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.VeglegesOra;
@@ -384,8 +384,8 @@
                         continue;
                     }
 
-                    int tipus = TeremSearch(Model, tanora, TeremSearchTipus.ElsodlegesTerem, oh.Nap, oh.Ora);
-                    Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora, EgyezikVmiVel.Type.Ora, tipus);
+                    int tipus = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
+                    Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora, 0, tipus);
                 }
             }
 
@@ -412,8 +412,8 @@
                     continue;
                 }
 
-                int tipus = TeremSearch(Model, tanora, TeremSearchTipus.ElsodlegesTerem, oh.Nap, oh.Ora);
-                Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora, EgyezikVmiVel.Type.Ora, tipus);
+                int tipus = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
+                Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora, 0, tipus);
                 oh.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.VeglegesOra;
 
                 Csoport cs = Model.Csoportok.Where(x => x.HivID == tanora.HivCsoportID).Single();
@@ -423,12 +423,12 @@
                     Tanora t = Model.Tanorak.Where(x => x.HivCsoportID == dcs.HivID).First();
 
                     tipus = 0;
-                    while (tipus == 0 && !TeremGood(Model, EgyezikVmiVel.Type.Ora, ii, oh.Ora + 1, tipus))
+                    while (tipus == 0 && !TeremGood(Model, 0, ii, oh.Ora + 1, tipus))
                     {
-                        tipus = TeremSearch(Model, tanora, TeremSearchTipus.ElsodlegesTerem, oh.Nap, oh.Ora);
+                        tipus = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
                     }
 
-                    Model = TanoraAdatokBetetel(Model, t.HivID, ii, oh.Ora, EgyezikVmiVel.Type.Ora, tipus);
+                    Model = TanoraAdatokBetetel(Model, t.HivID, ii, oh.Ora, 0, tipus);
                 }
             }
 
@@ -453,8 +453,8 @@
                     continue;
                 }
 
-                int tipus = TeremSearch(Model, tanora, TeremSearchTipus.ElsodlegesTerem, oh.Nap, oh.Ora);
-                Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora, EgyezikVmiVel.Type.Ora, tipus);
+                int tipus = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
+                Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora, 0, tipus);
                 oh.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.VeglegesOra;
             }
 
@@ -481,8 +481,8 @@
                     continue;
                 }
 
-                int tipus = TeremSearch(Model, tanora, TeremSearchTipus.ElsodlegesTerem, oh.Nap, oh.Ora);
-                Model = TanoraAdatokBetetel(Model, tanora.HivID, oh.Nap, oh.Ora, EgyezikVmiVel.Type.Ora, tipus);
+                int tipus = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
+                Model = TanoraAdatokBetetel(Model, tanora.HivID, oh.Nap, oh.Ora, 0, tipus);
                 oh.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.VeglegesOra;
 
                 Csoport cs = Model.Csoportok.Where(x => x.HivID == tanora.HivCsoportID).Single();
@@ -492,12 +492,12 @@
                     Tanora t = Model.Tanorak.Where(x => x.HivCsoportID == dcs.HivID).First();
 
                     tipus = 0;
-                    while (tipus == 0 && !TeremGood(Model, EgyezikVmiVel.Type.Ora, oh.Nap, oh.Ora + 1, tipus))
+                    while (tipus == 0 && !TeremGood(Model, 0, oh.Nap, oh.Ora + 1, tipus))
                     {
-                        tipus = TeremSearch(Model, tanora, TeremSearchTipus.ElsodlegesTerem, oh.Nap, oh.Ora);
+                        tipus = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
                     }
 
-                    Model = TanoraAdatokBetetel(Model, t.HivID, oh.Nap, oh.Ora, EgyezikVmiVel.Type.Ora, tipus);
+                    Model = TanoraAdatokBetetel(Model, t.HivID, oh.Nap, oh.Ora, 0, tipus);
                 }
             }
 

@@ -1,9 +1,14 @@
 namespace OrarendGenerator.Enums
 {
     /// <summary>
-    /// The values do not follow declaration order: Pedagogus is 2, and 1 is not used.
+    /// The values do not follow declaration order: Pedagogus is 2. They are also the int codes of
+    /// OrarendiTabla.EntitasTipus, where 1 marks a lesson table whose hours are all placed.
     /// </summary>
     public enum OrarendTipusEnum { Tanora=0, 
+        /// <summary>
+        /// A lesson table whose hours are all placed.
+        /// </summary>
+        Ures=1,
         /// <summary>
         /// Ez jelöli a tantárgyat
         /// </summary>

@@ -6,7 +6,7 @@ using OfficeOpenXml;
 using OrarendGenerator;
 using OrarendGenerator.Classes;
 using OrarendGenerator.Exceptions;
-using Garvidex.Logic;
+using Logic;
 
 namespace Garvidex {
     public partial class BaseForm : Form {

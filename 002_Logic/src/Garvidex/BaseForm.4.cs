@@ -135,15 +135,15 @@ namespace Garvidex
                     // becomes Csoport.
                     TeremPrioritasTipus temp = OG.Intezmeny.PrioritasElsodleges;
                     // An item that matches none of the cases falls back to Tantárgy.
-                    TeremPrioritasTipus chosen = TeremPrioritasTipus.Tantárgy;
+                    TeremPrioritasTipus chosen = TeremPrioritasTipus.Tantargy;
                     switch (cbPrioritasElsodleges.SelectedItem)
                     {
                         case "Tantárgy":
-                            chosen = TeremPrioritasTipus.Tantárgy;
+                            chosen = TeremPrioritasTipus.Tantargy;
                             break;
 
                         case "Osztály":
-                            chosen = TeremPrioritasTipus.Osztály;
+                            chosen = TeremPrioritasTipus.Osztaly;
                             break;
 
                         case "Csoport":
@@ -151,7 +151,7 @@ namespace Garvidex
                             break;
 
                         case "Pedagógus":
-                            chosen = TeremPrioritasTipus.Pedagógus;
+                            chosen = TeremPrioritasTipus.Pedagogus;
                             break;
                     }
                     // If this slot already holds the chosen type, it is set back to temp here and
@@ -187,15 +187,15 @@ namespace Garvidex
                 {
                     OnLoading = true;
                     TeremPrioritasTipus temp = OG.Intezmeny.PrioritasMasodlagos;
-                    TeremPrioritasTipus chosen = TeremPrioritasTipus.Tantárgy;
+                    TeremPrioritasTipus chosen = TeremPrioritasTipus.Tantargy;
                     switch (cbPrioritasMasodlagos.SelectedItem)
                     {
                         case "Tantárgy":
-                            chosen = TeremPrioritasTipus.Tantárgy;
+                            chosen = TeremPrioritasTipus.Tantargy;
                             break;
 
                         case "Osztály":
-                            chosen = TeremPrioritasTipus.Osztály;
+                            chosen = TeremPrioritasTipus.Osztaly;
                             break;
 
                         case "Csoport":
@@ -203,7 +203,7 @@ namespace Garvidex
                             break;
 
                         case "Pedagógus":
-                            chosen = TeremPrioritasTipus.Pedagógus;
+                            chosen = TeremPrioritasTipus.Pedagogus;
                             break;
                     }
                     if (OG.Intezmeny.PrioritasElsodleges == chosen)
@@ -237,15 +237,15 @@ namespace Garvidex
                 {
                     OnLoading = true;
                     TeremPrioritasTipus temp = OG.Intezmeny.PrioritasHarmadlagos;
-                    TeremPrioritasTipus chosen = TeremPrioritasTipus.Tantárgy;
+                    TeremPrioritasTipus chosen = TeremPrioritasTipus.Tantargy;
                     switch (cbPrioritasHarmadlagos.SelectedItem)
                     {
                         case "Tantárgy":
-                            chosen = TeremPrioritasTipus.Tantárgy;
+                            chosen = TeremPrioritasTipus.Tantargy;
                             break;
 
                         case "Osztály":
-                            chosen = TeremPrioritasTipus.Osztály;
+                            chosen = TeremPrioritasTipus.Osztaly;
                             break;
 
                         case "Csoport":
@@ -253,7 +253,7 @@ namespace Garvidex
                             break;
 
                         case "Pedagógus":
-                            chosen = TeremPrioritasTipus.Pedagógus;
+                            chosen = TeremPrioritasTipus.Pedagogus;
                             break;
                     }
                     if (OG.Intezmeny.PrioritasElsodleges == chosen)
@@ -287,15 +287,15 @@ namespace Garvidex
                 {
                     OnLoading = true;
                     TeremPrioritasTipus temp = OG.Intezmeny.PrioritasNegyedleges;
-                    TeremPrioritasTipus chosen = TeremPrioritasTipus.Tantárgy;
+                    TeremPrioritasTipus chosen = TeremPrioritasTipus.Tantargy;
                     switch (cbPrioritasNegyedleges.SelectedItem)
                     {
                         case "Tantárgy":
-                            chosen = TeremPrioritasTipus.Tantárgy;
+                            chosen = TeremPrioritasTipus.Tantargy;
                             break;
 
                         case "Osztály":
-                            chosen = TeremPrioritasTipus.Osztály;
+                            chosen = TeremPrioritasTipus.Osztaly;
                             break;
 
                         case "Csoport":
@@ -303,7 +303,7 @@ namespace Garvidex
                             break;
 
                         case "Pedagógus":
-                            chosen = TeremPrioritasTipus.Pedagógus;
+                            chosen = TeremPrioritasTipus.Pedagogus;
                             break;
                     }
                     if (OG.Intezmeny.PrioritasElsodleges == chosen)

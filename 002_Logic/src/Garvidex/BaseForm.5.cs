@@ -26,7 +26,7 @@ namespace Garvidex
 						// Once a slot is marked as disagreeing it stays that way, so later tables
 						// are not compared for it. The first table is also in the loop, but it
 						// always matches itself.
-						if (oh.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.Többérték)
+						if (oh.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.Tobbfele)
 						{
 							// Each table must have exactly one slot with Hetirend 0 for every day
 							// and period, or Single throws and the whole grid is abandoned. Only
@@ -34,7 +34,7 @@ namespace Garvidex
 							// disagreement.
 							if (oh.OraHelyStatusz != j.OraHelyek.Where(x => x.Hetirend == 0 && x.Nap == oh.Nap && x.Ora == oh.Ora).Single().OraHelyStatusz)
 							{
-								oh.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.Többérték;
+								oh.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.Tobbfele;
 							}
 						}
 					}
@@ -82,73 +82,73 @@ namespace Garvidex
 
 									switch (oh.OraHelyStatusz)
 									{
-										case OrarendSzerkesztoOraHelyStatusz.Többérték:
+										case OrarendSzerkesztoOraHelyStatusz.Tobbfele:
 											c.BackColor = ColorTranslator.FromHtml("#F5F7FB");
 											c.ForeColor = ColorTranslator.FromHtml("#544543");
 											c.Text = "Több érték";
 											break;
 
-										case OrarendSzerkesztoOraHelyStatusz.Korlátozott1:
+										case OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra1:
 											c.BackColor = ColorTranslator.FromHtml("#D47768");
 											c.ForeColor = ColorTranslator.FromHtml("#F5F7FB");
 											c.Text = "Korlátozott (1)";
 											break;
 
-										case OrarendSzerkesztoOraHelyStatusz.Korlátozott2:
+										case OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra2:
 											c.BackColor = ColorTranslator.FromHtml("#D47768");
 											c.ForeColor = ColorTranslator.FromHtml("#F5F7FB");
 											c.Text = "Korlátozott (2)";
 											break;
 
-										case OrarendSzerkesztoOraHelyStatusz.Korlátozott3:
+										case OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra3:
 											c.BackColor = ColorTranslator.FromHtml("#D47768");
 											c.ForeColor = ColorTranslator.FromHtml("#F5F7FB");
 											c.Text = "Korlátozott (3)";
 											break;
 
-										case OrarendSzerkesztoOraHelyStatusz.Korlátozott4:
+										case OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra4:
 											c.BackColor = ColorTranslator.FromHtml("#D47768");
 											c.ForeColor = ColorTranslator.FromHtml("#F5F7FB");
 											c.Text = "Korlátozott (4)";
 											break;
 
-										case OrarendSzerkesztoOraHelyStatusz.Korlátozott5:
+										case OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra5:
 											c.BackColor = ColorTranslator.FromHtml("#D47768");
 											c.ForeColor = ColorTranslator.FromHtml("#F5F7FB");
 											c.Text = "Korlátozott (5)";
 											break;
 
-										case OrarendSzerkesztoOraHelyStatusz.Szabad:
+										case OrarendSzerkesztoOraHelyStatusz.LehetsegesOra:
 											c.BackColor = ColorTranslator.FromHtml("#99D07B");
 											c.ForeColor = ColorTranslator.FromHtml("#F5F7FB");
 											c.Text = "Szabad";
 											break;
 
-										case OrarendSzerkesztoOraHelyStatusz.NemSzabad:
+										case OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra:
 											c.BackColor = ColorTranslator.FromHtml("#CB3E27");
 											c.ForeColor = ColorTranslator.FromHtml("#F5F7FB");
 											c.Text = "Nem szabad";
 											break;
 
-										case OrarendSzerkesztoOraHelyStatusz.SzabadKötelező:
+										case OrarendSzerkesztoOraHelyStatusz.KotelezoOra:
 											c.BackColor = ColorTranslator.FromHtml("#6CC73A");
 											c.ForeColor = ColorTranslator.FromHtml("#F5F7FB");
 											c.Text = "Szabad (kötelező)";
 											break;
 
-										case OrarendSzerkesztoOraHelyStatusz.Lefoglalt:
+										case OrarendSzerkesztoOraHelyStatusz.LefoglaltOra:
 											c.BackColor = ColorTranslator.FromHtml("#50942B");
 											c.ForeColor = ColorTranslator.FromHtml("#F5F7FB");
 											c.Text = "Lefoglalt";
 											break;
 
-										case OrarendSzerkesztoOraHelyStatusz.Feltöltött:
+										case OrarendSzerkesztoOraHelyStatusz.VeglegesOra:
 											c.BackColor = ColorTranslator.FromHtml("#50942B");
 											c.ForeColor = ColorTranslator.FromHtml("#F5F7FB");
 											c.Text = "Feltöltött";
 											break;
 
-										case OrarendSzerkesztoOraHelyStatusz.NemFeltöltött:
+										case OrarendSzerkesztoOraHelyStatusz.VeglegesenUresOra:
 											c.BackColor = ColorTranslator.FromHtml("#67737A");
 											c.ForeColor = ColorTranslator.FromHtml("#F5F7FB");
 											c.Text = "Nem feltöltött";

@@ -23,7 +23,7 @@ namespace Garvidex
 
                     List<OrarendiTabla> Orarendek = null;
 
-                    int type = (int)EntitasTipus.Osztaly;
+                    int type = (int)OrarendTipusEnum.Osztaly;
                     List<int> idlista = new List<int>();
 
                     lblOrarenditablaEntitasNeve.Text = "Több érték";
@@ -31,7 +31,7 @@ namespace Garvidex
                     switch (cbOrarendEntitasTipus.SelectedItem)
                     {
                         case "Tantárgy":
-                            type = (int)EntitasTipus.Tantargy;
+                            type = (int)OrarendTipusEnum.Tantargy;
                             // Matching is by display name, so only active entities whose Nev
                             // appears among the selected list entries are included.
                             foreach (Tantargy aktivTantargy in OG.Tantargyak.Where(x => x.Aktiv).Where(x => lbOrarendEntitasLista.SelectedItems.Contains(x.Nev)))
@@ -47,7 +47,7 @@ namespace Garvidex
 
 
                         case "Csoport":
-                            type = (int)EntitasTipus.Csoport;
+                            type = (int)OrarendTipusEnum.Csoport;
                             foreach (Csoport aktivCsoport in OG.Csoportok.Where(x => x.Aktiv).Where(x => lbOrarendEntitasLista.SelectedItems.Contains(x.Nev)))
                             {
                                 idlista.Add(aktivCsoport.HivID);
@@ -59,7 +59,7 @@ namespace Garvidex
 
 
                         case "Osztály":
-                            type = (int)EntitasTipus.Osztaly;
+                            type = (int)OrarendTipusEnum.Osztaly;
                             foreach (Osztaly aktivOsztaly in OG.Osztalyok.Where(x => x.Aktiv).Where(x => lbOrarendEntitasLista.SelectedItems.Contains(x.Nev)))
                             {
                                 idlista.Add(aktivOsztaly.HivID);
@@ -75,7 +75,7 @@ namespace Garvidex
 
 
                         case "Pedagógus":
-                            type = (int)EntitasTipus.Pedagogus;
+                            type = (int)OrarendTipusEnum.Pedagogus;
                             // Teacher list items are key/value pairs whose Key is the HivID, so
                             // ids come directly from the selection rather than by name matching as
                             // in the other cases.
@@ -120,7 +120,7 @@ namespace Garvidex
 
 
                         case "Terem":
-                            type = (int)EntitasTipus.Terem;
+                            type = (int)OrarendTipusEnum.Terem;
                             foreach (Terem aktivTerem in OG.Termek.Where(x => x.Aktiv).Where(x => lbOrarendEntitasLista.SelectedItems.Contains(x.Nev)))
                             {
                                 idlista.Add(aktivTerem.HivID);
@@ -143,7 +143,7 @@ namespace Garvidex
 
 
                         case "Tanóra":
-                            type = (int)EntitasTipus.Tanora;
+                            type = (int)OrarendTipusEnum.Tanora;
                             // Lesson list items also carry the HivID in Key. This is why the
                             // lesson handlers below read itemt.Key.
                             foreach (dynamic itemt in lbOrarendEntitasLista.SelectedItems)
@@ -362,7 +362,7 @@ namespace Garvidex
                 // class with that name and exactly one table for it.
                 Osztaly aktivOsztaly = OG.Osztalyok.Where(x => x.Aktiv).Where(x => x.Nev == lbOrarendEntitasLista.SelectedItem.ToString()).Single();
                 List<OraHely> orahelyek = OG.DefaultOrahelyModelForOsztaly(OG, aktivOsztaly.HivID);
-                var orarendiTabla = OG.OrarendiTablak.Where(x => x.EntitasTipus == (int)EntitasTipus.Osztaly && x.HivEntitasID == aktivOsztaly.HivID).Single();
+                var orarendiTabla = OG.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Osztaly && x.HivEntitasID == aktivOsztaly.HivID).Single();
                 orarendiTabla.OraHelyek = orahelyek;
 
                 List<OrarendiTabla> mit = new List<OrarendiTabla>();

@@ -7,7 +7,7 @@ using System.IO;
 using OrarendGenerator;
 using OrarendGenerator.Classes;
 using OrarendGenerator.Enums;
-using Garvidex.Logic;
+using Logic;
 using Garvidex.Classes;
 using System.Drawing;
 
@@ -137,47 +137,47 @@ namespace Garvidex
 
         private void OrahelySzabad_Click(object sender, EventArgs e)
         {
-            OrahelyBeallitas(OrarendSzerkesztoOraHelyStatusz.Szabad);
+            OrahelyBeallitas(OrarendSzerkesztoOraHelyStatusz.LehetsegesOra);
         }
 
         private void OrahelyNemSzabad_Click(object sender, EventArgs e)
         {
-            OrahelyBeallitas(OrarendSzerkesztoOraHelyStatusz.Kotott);
+            OrahelyBeallitas(OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra);
         }
 
         private void OrahelyKorlatozott1_Click(object sender, EventArgs e)
         {
-            OrahelyBeallitas(OrarendSzerkesztoOraHelyStatusz.Elso);
+            OrahelyBeallitas(OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra1);
         }
 
         private void OrahelyKorlatozott2_Click(object sender, EventArgs e)
         {
-            OrahelyBeallitas(OrarendSzerkesztoOraHelyStatusz.Masodik);
+            OrahelyBeallitas(OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra2);
         }
 
         private void OrahelyKorlatozott3_Click(object sender, EventArgs e)
         {
-            OrahelyBeallitas(OrarendSzerkesztoOraHelyStatusz.Harmadik);
+            OrahelyBeallitas(OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra3);
         }
 
         private void OrahelyKorlatozott4_Click(object sender, EventArgs e)
         {
-            OrahelyBeallitas(OrarendSzerkesztoOraHelyStatusz.Negyedik);
+            OrahelyBeallitas(OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra4);
         }
 
         private void OrahelyKorlatozott5_Click(object sender, EventArgs e)
         {
-            OrahelyBeallitas(OrarendSzerkesztoOraHelyStatusz.Otodik);
+            OrahelyBeallitas(OrarendSzerkesztoOraHelyStatusz.KorlatozottanLehetsegesOra5);
         }
 
         private void OrahelySzabadKotelezo_Click(object sender, EventArgs e)
         {
-            OrahelyBeallitas(OrarendSzerkesztoOraHelyStatusz.KotelezoSzabad);
+            OrahelyBeallitas(OrarendSzerkesztoOraHelyStatusz.KotelezoOra);
         }
 
         private void OrahelyLefoglalt_Click(object sender, EventArgs e)
         {
-            OrahelyBeallitas(OrarendSzerkesztoOraHelyStatusz.LefoglaltSzabad);
+            OrahelyBeallitas(OrarendSzerkesztoOraHelyStatusz.LefoglaltOra);
         }
 
         private void OrahelyTerem_SelectedIndexChanged(object sender, EventArgs e)

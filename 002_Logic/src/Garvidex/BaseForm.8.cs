@@ -1,5 +1,5 @@
 using OfficeOpenXml;
-using Garvidex.Logic;
+using Logic;
 using System;
 using System.IO;
 using System.Windows.Forms;
@@ -53,22 +53,22 @@ namespace Garvidex
 
         private void ExportCsoportok_Click(object sender, EventArgs e)
         {
-            ExportOrarendek(OrarendTipusEnum.CsoportOrarend);
+            ExportOrarendek(OrarendTipusEnum.Csoport);
         }
 
         private void ExportOsztalyok_Click(object sender, EventArgs e)
         {
-            ExportOrarendek(OrarendTipusEnum.OsztalyOrarend);
+            ExportOrarendek(OrarendTipusEnum.Osztaly);
         }
 
         private void ExportTermek_Click(object sender, EventArgs e)
         {
-            ExportOrarendek(OrarendTipusEnum.TeremOrarend);
+            ExportOrarendek(OrarendTipusEnum.Terem);
         }
 
         private void ExportPedagogusok_Click(object sender, EventArgs e)
         {
-            ExportOrarendek(OrarendTipusEnum.TanarOrarend);
+            ExportOrarendek(OrarendTipusEnum.Pedagogus);
         }
 
         private void Export_Click(object sender, EventArgs e)
@@ -127,13 +127,13 @@ namespace Garvidex
                         ExcelPackage excel = new ExcelPackage();
                         // The bundle holds class, teacher and room timetables, but not group
                         // timetables.
-                        excel = ExportOrarend.Export(OG, excel, OrarendTipusEnum.OsztalyOrarend);
+                        excel = ExportOrarend.Export(OG, excel, OrarendTipusEnum.Osztaly);
                         zip.AddEntry("Osztályok órarendje.xlsx", excel.GetAsByteArray());
                         excel = new ExcelPackage();
-                        excel = ExportOrarend.Export(OG, excel, OrarendTipusEnum.TanarOrarend);
+                        excel = ExportOrarend.Export(OG, excel, OrarendTipusEnum.Pedagogus);
                         zip.AddEntry("Pedagógusok órarendje.xlsx", excel.GetAsByteArray());
                         excel = new ExcelPackage();
-                        excel = ExportOrarend.Export(OG, excel, OrarendTipusEnum.TeremOrarend);
+                        excel = ExportOrarend.Export(OG, excel, OrarendTipusEnum.Terem);
                         zip.AddEntry("Termek órarendje.xlsx", excel.GetAsByteArray());
                         excel = new ExcelPackage();
                         excel = ExportKretaOrarend.Export(OG, excel);

@@ -5,9 +5,6 @@ using System.IO.Compression;
 using System.Windows.Forms;
 using EPPlus = OfficeOpenXml;
 using EPPlusExcel = OfficeOpenXml.ExcelWorksheet;
-using OgSchema;
-using Garvidex.Enums;
-using Garvidex.Tools;
 
 namespace Garvidex
 {

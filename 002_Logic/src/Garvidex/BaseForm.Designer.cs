@@ -1,4 +1,3 @@
-using Garvidex.Properties;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -2,7 +2,6 @@
 #pragma warning disable CA1416 // Validate platform compatibility
 using OrarendGenerator;
 using OrarendGenerator.Classes;
-using OrarendGenerator.Statics;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -223,21 +222,21 @@ namespace Garvidex
                                 // A link pointing to an inactive or deleted room makes Single
                                 // throw. Rooms marked before it stay marked, and the rest are
                                 // skipped.
-                                lbTeremLista.SelectedItems.Add(OG.Termek.Where(x => x.Aktiv).Where(x => x.HivID == entity.Terem).Single().Nev);
+                                lbTeremLista.SelectedItems.Add(OG.Termek.Where(x => x.Aktiv).Where(x => x.HivID == entity.TeremID).Single().Nev);
                             }
                             break;
                         case "Csoport":
                             id = OG.Csoportok.Where(x => x.Aktiv).Where(x => x.Nev == lbTeremkapcsolatEntitasLista.SelectedItem.ToString()).Single().HivID;
                             foreach (CsoportTerem entity in OG.CsoportTermek.Where(x => x.CsoportID == id))
                             {
-                                lbTeremLista.SelectedItems.Add(OG.Termek.Where(x => x.Aktiv).Where(x => x.HivID == entity.Terem).Single().Nev);
+                                lbTeremLista.SelectedItems.Add(OG.Termek.Where(x => x.Aktiv).Where(x => x.HivID == entity.TeremID).Single().Nev);
                             }
                             break;
                         case "Osztály":
                             id = OG.Osztalyok.Where(x => x.Aktiv).Where(x => x.Nev == lbTeremkapcsolatEntitasLista.SelectedItem.ToString()).Single().HivID;
                             foreach (OsztalyTerem entity in OG.OsztalyTermek.Where(x => x.OsztalyID == id))
                             {
-                                lbTeremLista.SelectedItems.Add(OG.Termek.Where(x => x.Aktiv).Where(x => x.HivID == entity.Terem).Single().Nev);
+                                lbTeremLista.SelectedItems.Add(OG.Termek.Where(x => x.Aktiv).Where(x => x.HivID == entity.TeremID).Single().Nev);
                             }
                             break;
                         case "Pedagógus":
@@ -248,7 +247,7 @@ namespace Garvidex
 
                             foreach (PedagogusTermek entity in OG.PedagogusTermek.Where(x => x.PedagogusID == id))
                             {
-                                lbTeremLista.SelectedItems.Add(OG.Termek.Where(x => x.Aktiv).Where(x => x.HivID == entity.Terem).Single().Nev);
+                                lbTeremLista.SelectedItems.Add(OG.Termek.Where(x => x.Aktiv).Where(x => x.HivID == entity.TeremID).Single().Nev);
                             }
                             break;
                         case "Tantárgyfelosztás":
@@ -260,14 +259,14 @@ namespace Garvidex
                             // listed.
                             foreach (TantargyfelosztasTermek entity in OG.TantargyfelosztasTermek.Where(x => x.TantargyfelosztasID == id))
                             {
-                                lbTeremLista.SelectedItems.Add(OG.Termek.Where(x => x.Aktiv).Where(x => x.HivID == entity.Terem).Single().Nev);
+                                lbTeremLista.SelectedItems.Add(OG.Termek.Where(x => x.Aktiv).Where(x => x.HivID == entity.TeremID).Single().Nev);
                             }
                             break;
                         default:
                             id = OG.Tantargyak.Where(x => x.Aktiv).Where(x => x.Nev == lbTeremkapcsolatEntitasLista.SelectedItem.ToString()).Single().HivID;
                             foreach (TantargyTerem entity in OG.TantargyTermek.Where(x => x.TantargyID == id))
                             {
-                                lbTeremLista.SelectedItems.Add(OG.Termek.Where(x => x.Aktiv).Where(x => x.HivID == entity.Terem).Single().Nev);
+                                lbTeremLista.SelectedItems.Add(OG.Termek.Where(x => x.Aktiv).Where(x => x.HivID == entity.TeremID).Single().Nev);
                             }
                             break;
                     }

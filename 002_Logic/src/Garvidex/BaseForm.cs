@@ -4,7 +4,7 @@ using OrarendGenerator;
 using OrarendGenerator.Classes;
 using OrarendGenerator.Exceptions;
 using Garvidex.Classes;
-using Garvidex.Logic;
+using Logic;
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -298,7 +298,7 @@ namespace Garvidex
                 // Plain-text endpoint whose body is compared verbatim with this assembly's file
                 // version; any difference, including trailing whitespace or a newline in the
                 // response, is shown as "new version available".
-                string updatesurl = "http://timetable-app.example/api/getversion/";
+                string updatesurl = System.Configuration.ConfigurationManager.AppSettings["UpdatesUrl"] ?? "http://timetable-app.example/api/getversion/";
                 // Runs synchronously inside the constructor, so an unreachable server delays the
                 // form's first display until the WebClient call fails or times out.
                 using (WebClient wc = new WebClient())

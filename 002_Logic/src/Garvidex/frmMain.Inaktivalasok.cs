@@ -561,11 +561,11 @@ namespace Garvidex
                     // Groups are reached through CsoportOsztalyok and also through
                     // DisztinktCsoportOsztalyok below. A group that appears in both is switched
                     // off twice, which has no further effect.
-                    foreach (CsoportOsztaly CSO in OG.CsoportOsztalyok.Where(x => x.HivOsztalyID == entity.HivID))
+                    foreach (CsoportOsztaly CSO in OG.CsoportOsztalyok.Where(x => x.OsztalyID == entity.HivID))
                     {
                         // Switching off a group here affects every class that group belongs to,
                         // not only the class being changed.
-                        foreach (Csoport csoport in OG.Csoportok.Where(x => x.HivID == CSO.HivCsoportID))
+                        foreach (Csoport csoport in OG.Csoportok.Where(x => x.HivID == CSO.CsoportID))
                         {
                             csoport.Aktiv = false;
                             foreach (Tantargyfelosztas TF in OG.Tantargyfelosztasok.Where(x => x.CsoportID == csoport.HivID)) TF.Aktiv = false;
@@ -573,9 +573,9 @@ namespace Garvidex
                         }
                     }
 
-                    foreach (DisztinktCsoportOsztaly DCSO in OG.DisztinktCsoportOsztalyok.Where(x => x.HivOsztalyID == entity.HivID))
+                    foreach (DisztinktCsoportOsztaly DCSO in OG.DisztinktCsoportOsztalyok.Where(x => x.OsztalyID == entity.HivID))
                     {
-                        foreach (Csoport csoport in OG.Csoportok.Where(x => x.HivID == DCSO.HivCsoportID))
+                        foreach (Csoport csoport in OG.Csoportok.Where(x => x.DisztinktCsopID == DCSO.DisztinktCsopID))
                         {
                             csoport.Aktiv = false;
                             foreach (Tantargyfelosztas TF in OG.Tantargyfelosztasok.Where(x => x.CsoportID == csoport.HivID)) TF.Aktiv = false;

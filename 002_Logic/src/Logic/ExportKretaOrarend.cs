@@ -52,7 +52,7 @@ namespace Logic
 					Osztaly osztaly = tanora.HivOsztalyID <= 0 ? null : OG.Osztalyok.Where(x => x.HivID == tanora.HivOsztalyID).Single();
 					Csoport csoport = tanora.HivCsoportID <= 0 ? null : OG.Csoportok.Where(x => x.HivID == tanora.HivCsoportID).Single();
 
-					foreach(OraHely orahely in tanoratabla.OraHelyek.Where(x => x.OraHelyStatusz == OraHelyStatuszEnum.RendszerAltalEloallitott))
+					foreach(OraHely orahely in tanoratabla.OraHelyek.Where(x => x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.VeglegesOra))
 					{
 
 						Hetirend hetirend = OG.Hetirendek.Where(x => x.Szam == orahely.Hetirend).Single();

@@ -106,10 +106,10 @@ namespace Logic {
 						// Keeps only lessons with a system-generated slot at this day and lesson
 						// number. Single() throws unless each lesson has exactly one table of type
 						// 0 or 1, and the surrounding catch then turns that into a null result.
-						tanorak = tanorak.Where(x => OG.OrarendiTablak.Where(y => y.HivEntitasID == x.HivID && (y.EntitasTipus == 1 || y.EntitasTipus == 0)).Single().OraHelyek.Where(z => z.Nap == acol && z.Ora == arow && z.OraHelyStatusz == OraHelyStatuszEnum.RendszerAltalEloallitott).Any()).ToList(); ;
+						tanorak = tanorak.Where(x => OG.OrarendiTablak.Where(y => y.HivEntitasID == x.HivID && (y.EntitasTipus == 1 || y.EntitasTipus == 0)).Single().OraHelyek.Where(z => z.Nap == acol && z.Ora == arow && z.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.VeglegesOra).Any()).ToList(); ;
 					} else {
 						// In the room view, the room is taken from the slot, not from the lesson.
-						tanorak = OG.Tanorak.Where(x => x.Aktiv).Where(x => OG.OrarendiTablak.Where(y => y.HivEntitasID == x.HivID && (y.EntitasTipus == 1 || y.EntitasTipus == 0)).Single().OraHelyek.Where(z => z.Nap == acol && z.Ora == arow && z.HivTeremID == entitasId && z.OraHelyStatusz == OraHelyStatuszEnum.RendszerAltalEloallitott).Any()).ToList(); ;
+						tanorak = OG.Tanorak.Where(x => x.Aktiv).Where(x => OG.OrarendiTablak.Where(y => y.HivEntitasID == x.HivID && (y.EntitasTipus == 1 || y.EntitasTipus == 0)).Single().OraHelyek.Where(z => z.Nap == acol && z.Ora == arow && z.HivTeremID == entitasId && z.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.VeglegesOra).Any()).ToList(); ;
 					}
 
 
@@ -126,9 +126,9 @@ namespace Logic {
 							if (tipus == OrarendTipusEnum.Osztaly || tipus == OrarendTipusEnum.Pedagogus || tipus == OrarendTipusEnum.Csoport) {
 								// Single() assumes a lesson has at most one generated slot at a
 								// given day and lesson number.
-								hetirend = OG.OrarendiTablak.Where(x => x.HivEntitasID == tanora.HivID && (x.EntitasTipus == 1 || x.EntitasTipus == 0)).Single().OraHelyek.Where(z => z.Nap == acol && z.Ora == arow && z.OraHelyStatusz == OraHelyStatuszEnum.RendszerAltalEloallitott).Single().Hetirend;
+								hetirend = OG.OrarendiTablak.Where(x => x.HivEntitasID == tanora.HivID && (x.EntitasTipus == 1 || x.EntitasTipus == 0)).Single().OraHelyek.Where(z => z.Nap == acol && z.Ora == arow && z.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.VeglegesOra).Single().Hetirend;
 							} else {
-								hetirend = OG.OrarendiTablak.Where(x => x.HivEntitasID == tanora.HivID && (x.EntitasTipus == 1 || x.EntitasTipus == 0)).Single().OraHelyek.Where(z => z.Nap == acol && z.Ora == arow && z.HivTeremID == entitasId && z.OraHelyStatusz == OraHelyStatuszEnum.RendszerAltalEloallitott).Single().Hetirend;
+								hetirend = OG.OrarendiTablak.Where(x => x.HivEntitasID == tanora.HivID && (x.EntitasTipus == 1 || x.EntitasTipus == 0)).Single().OraHelyek.Where(z => z.Nap == acol && z.Ora == arow && z.HivTeremID == entitasId && z.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.VeglegesOra).Single().Hetirend;
 							}
 
 

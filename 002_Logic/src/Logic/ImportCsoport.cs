@@ -56,7 +56,7 @@ namespace Logic {
 						teremid = OG.Termek.Where(x => x.Nev == teremnev).Single().HivID;
 					}
 
-					OG.AddCsoport(new Csoport(id, true, is_disztinkt: 0, letszam: 1, nev: worksheet.Cells[row, 1].Value.ToString().Trim(), disztinktcsopID: 0, eId: eId));
+					OG.AddCsoport(new Csoport(id, true, 0, 0, worksheet.Cells[row, 1].Value.ToString().Trim(), 1, eId));
 
 					if (osztalyid != 0) OG.AddCsoportOsztaly(new CsoportOsztaly(OG.GenerateCsoportOsztalyId(), id, osztalyid, true));
 					if (teremid != 0) OG.AddCsoportTerem(new CsoportTerem(OG.GenerateCsoportTermekId(), id, teremid));
