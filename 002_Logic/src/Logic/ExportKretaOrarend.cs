@@ -42,8 +42,8 @@ namespace Logic
 				// Uses only tables of type 1 that belong to an active lesson.
 				foreach (OrarendiTabla tanoratabla in OG.OrarendiTablak.Where(x => OG.Tanorak.Where(y => y.Aktiv && y.HivID == x.HivEntitasID).Any()).Where(x => x.EntitasTipus == 1))
 				{
-					// Each lookup uses Single(), so a missing or duplicated subject, teacher, week
-					// pattern or room makes the method return null.
+					// Each lookup uses Single(), so a missing or duplicated subject, teacher or week
+					// pattern makes the method return null. A slot without a room leaves its cell empty.
 					Tanora tanora = OG.Tanorak.Where(x => x.HivID == tanoratabla.HivEntitasID).Single();
 					Tantargy tantargy = OG.Tantargyak.Where(x => x.HivID == tanora.HivTantargyID).Single();
 					Pedagogus pedagogus = OG.Pedagogusok.Where(x => x.HivID == tanora.HivPedagogusID).Single();
@@ -56,7 +56,7 @@ namespace Logic
 					{
 
 						Hetirend hetirend = OG.Hetirendek.Where(x => x.Szam == orahely.Hetirend).Single();
-						Terem terem = OG.Termek.Where(x => x.HivID == orahely.HivTeremID).Single();
+						Terem terem = OG.Termek.Where(x => x.HivID == orahely.HivTeremID).SingleOrDefault();
 
 						worksheet.Cells["A" + rowcount.ToString()].Value = hetirend.Nev;
 						worksheet.Cells["B" + rowcount.ToString()].Value = NapConverter.Convert(orahely.Nap);
@@ -65,7 +65,7 @@ namespace Logic
 						worksheet.Cells["E" + rowcount.ToString()].Value = csoport == null ? "" : csoport.Nev;
 						worksheet.Cells["F" + rowcount.ToString()].Value = tantargy.Nev;
 						worksheet.Cells["G" + rowcount.ToString()].Value = pedagogus.Nev;
-						worksheet.Cells["H" + rowcount.ToString()].Value = terem.Nev;
+						worksheet.Cells["H" + rowcount.ToString()].Value = terem == null ? "" : terem.Nev;
 
 						rowcount++;
 					}

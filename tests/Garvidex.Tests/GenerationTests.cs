@@ -1,0 +1,85 @@
+using OrarendGenerator;
+using OrarendGenerator.Classes;
+using OrarendGenerator.Enums;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+namespace Garvidex.Tests
+{
+    public class GenerationTests
+    {
+        /// <summary>
+        /// The worker's path: rooms first, then the generation.
+        /// </summary>
+        public static Generator Futtat(Generator og, int minimum = 100)
+        {
+            OrarendGeneratorHelper gh = new OrarendGeneratorHelper();
+            Generator gn = new Generator(og);
+            gn = gh.TeremGeneralas(gn);
+            gn.SzabalyList = new List<string>();
+            gn.MinimumReadyStatus = minimum;
+            return gh.OrarendGeneralas(gn);
+        }
+
+        /// <summary>
+        /// Every placed slot as (lesson, day, period, room), read from the lesson tables.
+        /// </summary>
+        public static List<Tuple<Tanora, int, int, int>> Elhelyezett(Generator og)
+        {
+            return og.Tanorak.SelectMany(t => og.OrarendiTablak
+                .Single(x => x.HivEntitasID == t.HivID && (x.EntitasTipus == (int)OrarendTipusEnum.Tanora || x.EntitasTipus == (int)OrarendTipusEnum.Ures))
+                .OraHelyek.Where(x => x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.VeglegesOra)
+                .Select(x => Tuple.Create(t, x.Nap, x.Ora, x.HivTeremID))).ToList();
+        }
+
+        [Fact]
+        public void GenerationPlacesEveryHourWithoutDoubleBooking()
+        {
+            Generator og = Iskola.Importalt();
+            int osztaly = og.Osztalyok.Single(x => x.Nev == "9.A").HivID;
+            foreach (OraHely orahely in og.OrarendiTablak.Single(x => x.EntitasTipus == (int)OrarendTipusEnum.Osztaly && x.HivEntitasID == osztaly).OraHelyek.Where(x => x.Nap == 1))
+                orahely.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra;
+
+            Generator eredmeny = Futtat(og);
+
+            Assert.True(eredmeny.Kesz, string.Join("; ", eredmeny.SzabalyList));
+            Assert.False(eredmeny.FinishedPartially);
+            var helyek = Elhelyezett(eredmeny);
+            foreach (Tanora tanora in og.Tanorak)
+                Assert.Equal((int)tanora.Oraszam, helyek.Count(x => x.Item1.HivID == tanora.HivID));
+            Assert.All(helyek, x => Assert.True(x.Item4 > 0));
+            Assert.Equal(helyek.Count, helyek.Select(x => x.Item1.HivPedagogusID + "/" + x.Item2 + "/" + x.Item3).Distinct().Count());
+            Assert.Equal(helyek.Count, helyek.Select(x => x.Item4 + "/" + x.Item2 + "/" + x.Item3).Distinct().Count());
+            // A class holds one lesson a slot; only the groups of one parallel set may share one.
+            foreach (var orahely in helyek.GroupBy(x => x.Item2 + "/" + x.Item3))
+            {
+                foreach (Osztaly o in og.Osztalyok)
+                {
+                    var osztalye = orahely.Where(x => x.Item1.HivOsztalyID == o.HivID || og.CsoportOsztalyok.Any(y => y.OsztalyID == o.HivID && y.CsoportID == x.Item1.HivCsoportID)).ToList();
+                    Assert.True(osztalye.Count <= 1 || osztalye.All(x => x.Item1.HivCsoportID > 0 && og.Csoportok.Single(y => y.HivID == x.Item1.HivCsoportID).DisztinktCsopID > 0), orahely.Key);
+                }
+            }
+            Assert.DoesNotContain(helyek, x => x.Item2 == 1 && (x.Item1.HivOsztalyID == osztaly || x.Item1.HivCsoportID > 0));
+        }
+
+        [Fact]
+        public void StuckRunEndsPartiallyAboveTheMinimum()
+        {
+            Generator og = Iskola.Importalt();
+            // Both mathematics lessons of one teacher may only use the same three slots, one a day.
+            int pedagogus = og.Pedagogusok.Single(x => x.Nev == "Kiss Anna").HivID;
+            foreach (Tanora tanora in og.Tanorak.Where(x => x.HivPedagogusID == pedagogus))
+                foreach (OraHely orahely in og.OrarendiTablak.Single(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID).OraHelyek.Where(x => x.Nap > 3 || x.Ora > 1))
+                    orahely.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra;
+
+            Generator eredmeny = Futtat(og, 10);
+
+            Assert.True(eredmeny.Kesz, string.Join("; ", eredmeny.SzabalyList));
+            Assert.True(eredmeny.FinishedPartially);
+            Assert.InRange(eredmeny.FinishedPercentage, 10, 99);
+            Assert.Contains(eredmeny.Tanorak, x => x.Oraszam > 0);
+        }
+    }
+}
