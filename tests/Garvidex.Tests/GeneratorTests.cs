@@ -9,17 +9,12 @@ namespace Garvidex.Tests
 {
     public class GeneratorTests
     {
-        private static OrarendiTabla Tabla(Generator og, OrarendTipusEnum tipus, int id)
-        {
-            return og.OrarendiTablak.Single(x => x.EntitasTipus == (int)tipus && x.HivEntitasID == id);
-        }
-
         [Fact]
         public void SavedModelLoadsBackWithItsSlotStatuses()
         {
             Generator og = Iskola.Importalt();
             int osztaly = og.Osztalyok.Single(x => x.Nev == "9.A").HivID;
-            foreach (OraHely orahely in Tabla(og, OrarendTipusEnum.Osztaly, osztaly).OraHelyek.Where(x => x.Nap == 2 && x.Ora == 3))
+            foreach (OraHely orahely in Iskola.Tabla(og, OrarendTipusEnum.Osztaly, osztaly).OraHelyek.Where(x => x.Nap == 2 && x.Ora == 3))
                 orahely.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra;
 
             // The form's path: "Állapot mentése", then "Betöltés".
@@ -37,7 +32,7 @@ namespace Garvidex.Tests
             Assert.Equal(og.OsztalyTermek.Count, betoltott.OsztalyTermek.Count);
             Assert.Equal(og.Hetirendek.Count, betoltott.Hetirendek.Count);
             Assert.Equal(og.OrarendiTablak.Count, betoltott.OrarendiTablak.Count);
-            Assert.All(Tabla(betoltott, OrarendTipusEnum.Osztaly, osztaly).OraHelyek,
+            Assert.All(Iskola.Tabla(betoltott, OrarendTipusEnum.Osztaly, osztaly).OraHelyek,
                 x => Assert.Equal(x.Nap == 2 && x.Ora == 3 ? OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra : OrarendSzerkesztoOraHelyStatusz.LehetsegesOra, x.OraHelyStatusz));
             // A second save and load keeps the room links as they are.
             Generator masodik = new Generator();

@@ -1,6 +1,8 @@
 using Logic;
 using OfficeOpenXml;
 using OrarendGenerator;
+using OrarendGenerator.Classes;
+using OrarendGenerator.Enums;
 using System;
 using System.Linq;
 
@@ -98,6 +100,11 @@ namespace Garvidex.Tests
             og = Besorolas(og);
             og.DefaultOrarendiTablakGen(og);
             return og;
+        }
+
+        public static OrarendiTabla Tabla(Generator og, OrarendTipusEnum tipus, int id)
+        {
+            return og.OrarendiTablak.Single(x => x.EntitasTipus == (int)tipus && x.HivEntitasID == id);
         }
 
         public static Generator Besorolas(Generator og)

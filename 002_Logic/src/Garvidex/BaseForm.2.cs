@@ -12,8 +12,8 @@ namespace Garvidex {
     public partial class BaseForm : Form {
         
         /// <summary>
-        /// Import step that checks room data. The wizard advances to the teaching load step only
-        /// when the workbook produced at least one room.
+        /// Import step that loads group data. The wizard advances to the teaching load step only
+        /// when the workbook produced at least one group.
         /// </summary>
         private void BtnImportCsoportok_Click(object sender, EventArgs e)
         {
@@ -61,9 +61,9 @@ namespace Garvidex {
                                         // advance.
                                         RefreshOrarendStat();
 
-                                        // With zero rooms the panels stay as they are, and no
+                                        // With zero groups the panels stay as they are, and no
                                         // error text is shown, so the user can pick another file.
-                                        if (OG.Termek.Count() > 0)
+                                        if (OG.Csoportok.Count() > 0)
                                         {
                                             panelImportCsoport.Visible = false;
                                             panelImportTantargyfelosztas.Visible = true;

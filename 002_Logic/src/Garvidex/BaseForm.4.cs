@@ -356,6 +356,8 @@ namespace Garvidex
                                         lblMessage.ForeColor = System.Drawing.Color.BlueViolet;
                                         lblMessage.Text = "Betöltés folyamatban...";
                                         OG = ImportTeremKapcsolat.Import(OG, package.Workbook);
+                                        lblMessage.ForeColor = System.Drawing.Color.Green;
+                                        lblMessage.Text = "Sikeres betöltés!";
                                     }
                                     catch (Exception)
                                     {
@@ -373,8 +375,8 @@ namespace Garvidex
                     }
                 }
                 // Runs whether the dialog was cancelled, the load failed or it succeeded, so the
-                // timetable view is always rebuilt from the current OG.
-                LoadOrarendiTablak();
+                // room link lists are always rebuilt from the current OG.
+                LoadTeremkapcsolatok();
             }
             catch
             {

@@ -147,9 +147,6 @@ namespace Garvidex
                 var ttf = OG.Tantargyfelosztasok.Where(x => x.HivID == id).Single();
                 var to = OG.Tanorak.Where(x => x.HivOsztalyID == ttf.OsztalyID && x.HivCsoportID == ttf.CsoportID && x.HivPedagogusID == ttf.PedagogusID && x.HivTantargyID == ttf.TantargyID).Single();
 
-                ttf.Oraszam = Convert.ToDouble(ntbInaktivalasOraszam.Value);
-                to.Oraszam = Convert.ToDouble(ntbInaktivalasOraszam.Value);
-
                 ttf.Aktiv = cbAktiv.Checked;
                 to.Aktiv = cbAktiv.Checked;
 
@@ -176,6 +173,9 @@ namespace Garvidex
                     to.HivPedagogusID = pedID;
                     ttf.TantargyID = tanID;
                     to.HivTantargyID = tanID;
+                    // The hours box is shown, and so read, only when one allocation is selected.
+                    ttf.Oraszam = Convert.ToDouble(ntbInaktivalasOraszam.Value);
+                    to.Oraszam = Convert.ToDouble(ntbInaktivalasOraszam.Value);
                 }
                 if (cbAktiv.Checked)
                 {

@@ -430,6 +430,7 @@ namespace Garvidex
             this.panelImportBesorolasok.Visible = false;
             this.panelImportOsztaly.Visible = false;
             this.panelImportCsoport.Visible = false;
+            this.panelImportHetirendek.Visible = false;
             this.lblMessage.Text = "Aktuális lépés: Pedagógusadatok betöltése";
             this.lblMessage.ForeColor = Color.Green;
             // Replaces any earlier model. The import handlers pass OG in and take back the

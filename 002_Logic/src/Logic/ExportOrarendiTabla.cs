@@ -101,9 +101,9 @@ namespace Logic
                     // The status is written as its numeric enum value in text form, not as its
                     // name.
                     ws.Cells[i, 5].Value = ((int)oh.OraHelyStatusz).ToString();
-                    // Despite the "TeremId" header, this column holds the room name; a room ID of
-                    // zero or less leaves it blank.
-                    ws.Cells[i, 6].Value = oh.HivTeremID <= 0 ? "" : OG.Termek.Where(x => x.HivID == oh.HivTeremID).Single().Nev;
+                    // The room's ID, as ImportOrarendiTabla reads it back; a room ID of zero or
+                    // less leaves it blank.
+                    ws.Cells[i, 6].Value = oh.HivTeremID <= 0 ? "" : oh.HivTeremID.ToString();
                     i++;
                 }
             }
