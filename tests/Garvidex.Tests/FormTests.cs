@@ -1,3 +1,10 @@
+using OrarendGenerator;
+using OrarendGenerator.Enums;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -22,6 +29,76 @@ namespace Garvidex.Tests
                 Assert.False(Mezo<Panel>(form, "panelImport").Visible);
                 Assert.StartsWith("Verzió: 1.0.0.0", Mezo<Label>(form, "labelFooter").Text);
                 Assert.NotNull(Mezo<object>(form, "bw"));
+                form.Close();
+            }
+        }
+
+        private static void Var(Func<bool> feltetel, int ms)
+        {
+            Stopwatch ora = Stopwatch.StartNew();
+            while (!feltetel() && ora.ElapsedMilliseconds < ms)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+        }
+
+        [Fact]
+        public void StopEndsTheRunAndRestoresTheModel()
+        {
+            using (BaseForm form = new BaseForm())
+            {
+                form.Show();
+                Generator og = GenerationTests.Elakado();
+                typeof(BaseForm).GetField("OG", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, og);
+                Mezo<NumericUpDown>(form, "ntbGenerationStanding").Value = 100;
+                Action<string> gomb = nev => typeof(BaseForm).GetMethod(nev, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+
+                // With a minimum of 100 % this school keeps the worker busy until it is stopped.
+                gomb("BtnGenerate_Click");
+                Var(() => false, 1500);
+                BackgroundWorker bw = Mezo<BackgroundWorker>(form, "bw");
+                Assert.True(bw.IsBusy);
+                gomb("CancelGeneralas_Click");
+                Var(() => !bw.IsBusy, 5000);
+
+                Assert.False(bw.IsBusy);
+                Assert.Equal("Generálás megszakítva!", Mezo<Label>(form, "lblMessage").Text);
+                Generator visszaallitott = Mezo<Generator>(form, "OG");
+                Assert.NotSame(og, visszaallitott);
+                Assert.False(visszaallitott.Kesz);
+                Assert.Equal(og.Tanorak.Select(x => x.Oraszam), visszaallitott.Tanorak.Select(x => x.Oraszam));
+                Assert.DoesNotContain(visszaallitott.OrarendiTablak.SelectMany(x => x.OraHelyek), x => x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.VeglegesOra);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void DeactivatingSeveralAllocationsKeepsTheirHours()
+        {
+            using (BaseForm form = new BaseForm())
+            {
+                form.Show();
+                Generator og = Iskola.Importalt();
+                typeof(BaseForm).GetField("OG", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, og);
+                typeof(BaseForm).GetMethod("SetTabInaktivalasok", BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null).Invoke(form, null);
+                ListBox lista = Mezo<ListBox>(form, "lbInaktivalasList");
+                var matek = og.Tantargyfelosztasok.First(x => x.Oraszam == 3);
+                var angol = og.Tantargyfelosztasok.First(x => x.CsoportID > 0);
+                Func<int, object> elem = id => lista.Items.Cast<KeyValuePair<int, string>>().Single(x => x.Key == id);
+
+                // One allocation: its hours can be changed.
+                lista.SelectedItems.Add(elem(matek.HivID));
+                Mezo<NumericUpDown>(form, "ntbInaktivalasOraszam").Value = 4;
+                Assert.Equal(4, matek.Oraszam);
+                Assert.Equal(4, og.Tanorak.Single(x => x.HivOsztalyID == matek.OsztalyID && x.HivTantargyID == matek.TantargyID).Oraszam);
+
+                // Two allocations: "Aktív" switches both off and leaves each one's hours.
+                lista.SelectedItems.Add(elem(angol.HivID));
+                Mezo<CheckBox>(form, "cbAktiv").Checked = false;
+                Assert.False(matek.Aktiv || angol.Aktiv);
+                Assert.Equal(4, matek.Oraszam);
+                Assert.Equal(2, angol.Oraszam);
                 form.Close();
             }
         }

@@ -64,17 +64,24 @@ namespace Garvidex.Tests
             Assert.DoesNotContain(helyek, x => x.Item2 == 1 && (x.Item1.HivOsztalyID == osztaly || x.Item1.HivCsoportID > 0));
         }
 
+        /// <summary>
+        /// A school where a run gets stuck: both mathematics lessons of one teacher may only use
+        /// the same three slots, one a day.
+        /// </summary>
+        public static Generator Elakado()
+        {
+            Generator og = Iskola.Importalt();
+            int pedagogus = og.Pedagogusok.Single(x => x.Nev == "Kiss Anna").HivID;
+            foreach (Tanora tanora in og.Tanorak.Where(x => x.HivPedagogusID == pedagogus))
+                foreach (OraHely orahely in Iskola.Tabla(og, OrarendTipusEnum.Tanora, tanora.HivID).OraHelyek.Where(x => x.Nap > 3 || x.Ora > 1))
+                    orahely.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra;
+            return og;
+        }
+
         [Fact]
         public void StuckRunEndsPartiallyAboveTheMinimum()
         {
-            Generator og = Iskola.Importalt();
-            // Both mathematics lessons of one teacher may only use the same three slots, one a day.
-            int pedagogus = og.Pedagogusok.Single(x => x.Nev == "Kiss Anna").HivID;
-            foreach (Tanora tanora in og.Tanorak.Where(x => x.HivPedagogusID == pedagogus))
-                foreach (OraHely orahely in og.OrarendiTablak.Single(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.HivEntitasID == tanora.HivID).OraHelyek.Where(x => x.Nap > 3 || x.Ora > 1))
-                    orahely.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra;
-
-            Generator eredmeny = Futtat(og, 10);
+            Generator eredmeny = Futtat(Elakado(), 10);
 
             Assert.True(eredmeny.Kesz, string.Join("; ", eredmeny.SzabalyList));
             Assert.True(eredmeny.FinishedPartially);
