@@ -33,6 +33,17 @@ namespace Garvidex.Tests
             }
         }
 
+        /// <summary>
+        /// The main window, shown, working on the given model.
+        /// </summary>
+        private static BaseForm Urlap(Generator og)
+        {
+            BaseForm form = new BaseForm();
+            form.Show();
+            typeof(BaseForm).GetField("OG", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, og);
+            return form;
+        }
+
         private static void Var(Func<bool> feltetel, int ms)
         {
             Stopwatch ora = Stopwatch.StartNew();
@@ -46,11 +57,9 @@ namespace Garvidex.Tests
         [Fact]
         public void StopEndsTheRunAndRestoresTheModel()
         {
-            using (BaseForm form = new BaseForm())
+            Generator og = GenerationTests.Elakado();
+            using (BaseForm form = Urlap(og))
             {
-                form.Show();
-                Generator og = GenerationTests.Elakado();
-                typeof(BaseForm).GetField("OG", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, og);
                 Mezo<NumericUpDown>(form, "ntbGenerationStanding").Value = 100;
                 Action<string> gomb = nev => typeof(BaseForm).GetMethod(nev, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
 
@@ -76,11 +85,9 @@ namespace Garvidex.Tests
         [Fact]
         public void DeactivatingSeveralAllocationsKeepsTheirHours()
         {
-            using (BaseForm form = new BaseForm())
+            Generator og = Iskola.Importalt();
+            using (BaseForm form = Urlap(og))
             {
-                form.Show();
-                Generator og = Iskola.Importalt();
-                typeof(BaseForm).GetField("OG", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, og);
                 typeof(BaseForm).GetMethod("SetTabInaktivalasok", BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null).Invoke(form, null);
                 ListBox lista = Mezo<ListBox>(form, "lbInaktivalasList");
                 var matek = og.Tantargyfelosztasok.First(x => x.Oraszam == 3);
