@@ -109,5 +109,31 @@ namespace Garvidex.Tests
                 form.Close();
             }
         }
+
+        [Fact]
+        public void PickedGroupsFormANamedParallelSet()
+        {
+            Generator og = Iskola.Importalt();
+            og.DisztinktCsoportok.Clear();
+            og.DisztinktCsoportOsztalyok.Clear();
+            og.Csoportok.ForEach(x => x.DisztinktCsopID = 0);
+            using (BaseForm form = Urlap(og))
+            {
+                typeof(BaseForm).GetMethod("SetTabCsoportkapcsolatok", BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null).Invoke(form, null);
+                ListBox lista = Mezo<ListBox>(form, "lbCsoportkapcsolatokLista");
+                Assert.All(lista.Items.Cast<KeyValuePair<int, string>>(), x => Assert.StartsWith("* ", x.Value));
+
+                lista.SelectedItem = lista.Items.Cast<KeyValuePair<int, string>>().Single(x => x.Value == "* 9.A angol 1");
+                Mezo<TextBox>(form, "tbDisztinkCsoportNev").Text = "Angol bontás";
+                Mezo<ListBox>(form, "lbCsoportkapcsolatokKivalaszto").SelectedItems.Add("9.A angol 2");
+
+                var halmaz = Assert.Single(og.DisztinktCsoportok);
+                Assert.Equal("Angol bontás", halmaz.DisztinktCsopNev);
+                Assert.All(og.Csoportok, x => Assert.Equal(halmaz.HivID, x.DisztinktCsopID));
+                Assert.Equal(og.Osztalyok.Single(x => x.Nev == "9.A").HivID, Assert.Single(og.DisztinktCsoportOsztalyok).OsztalyID);
+                Assert.Equal(new[] { "9.A angol 1", "9.A angol 2" }, lista.Items.Cast<KeyValuePair<int, string>>().Select(x => x.Value));
+                form.Close();
+            }
+        }
     }
 }

@@ -1,3 +1,4 @@
+using Logic;
 using OrarendGenerator;
 using OrarendGenerator.Classes;
 using OrarendGenerator.Enums;
@@ -87,6 +88,36 @@ namespace Garvidex.Tests
             Assert.True(eredmeny.FinishedPartially);
             Assert.InRange(eredmeny.FinishedPercentage, 10, 99);
             Assert.Contains(eredmeny.Tanorak, x => x.Oraszam > 0);
+        }
+
+        [Fact]
+        public void HalfHoursAlternateInTheWeekRotations()
+        {
+            Generator og = Iskola.Importalt();
+            og = ImportHetirend.Import(og, Iskola.Munkafuzet(Iskola.Hetirendek));
+            og.OrarendiTablak = new List<OrarendiTabla>();
+            og.DefaultOrarendiTablakGen(og);
+            // History: 1.5 hours in 9.A and 0.5 in 9.B, one teacher.
+            int tortenelem = og.Tantargyak.Single(x => x.Nev == "Történelem").HivID;
+            Tanora a = og.Tanorak.Single(x => x.HivTantargyID == tortenelem && x.HivOsztalyID == og.Osztalyok[0].HivID);
+            Tanora b = og.Tanorak.Single(x => x.HivTantargyID == tortenelem && x.HivOsztalyID == og.Osztalyok[1].HivID);
+            a.Oraszam = 1.5;
+            b.Oraszam = 0.5;
+
+            Generator eredmeny = Futtat(og);
+
+            Assert.True(eredmeny.Kesz, string.Join("; ", eredmeny.SzabalyList));
+            var helyek = og.Tanorak.SelectMany(t => Iskola.Tabla(eredmeny, OrarendTipusEnum.Ures, t.HivID).OraHelyek
+                .Where(x => x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.VeglegesOra).Select(x => new { t, x.Nap, x.Ora, x.Hetirend })).ToList();
+            // A rotation-0 hour counts once, a rotation hour half.
+            foreach (Tanora tanora in og.Tanorak)
+                Assert.Equal(tanora.Oraszam, helyek.Where(x => x.t.HivID == tanora.HivID).Sum(x => x.Hetirend == 0 ? 1 : 0.5));
+            // In each week of the rotation a teacher holds one lesson at a time.
+            foreach (int het in new[] { 1, 2 })
+            {
+                var hete = helyek.Where(x => x.Hetirend == 0 || x.Hetirend == het).ToList();
+                Assert.Equal(hete.Count, hete.Select(x => x.t.HivPedagogusID + "/" + x.Nap + "/" + x.Ora).Distinct().Count());
+            }
         }
     }
 }

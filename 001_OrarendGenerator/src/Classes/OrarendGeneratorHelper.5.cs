@@ -61,10 +61,12 @@ namespace OrarendGenerator.Classes
                 // groups from being placed in parallel with their source.
                 if (tanora.OriginalHivCsoportID > 0)
                 {
+                    tmpOrarendiTabla = Model.OrarendiTablak.Where(x => x.HivEntitasID == tanora.OriginalHivCsoportID && x.EntitasTipus == 4).Single().OraHelyek;
                     tmpOrarendiTabla = OraHelyBetetele(tmpOrarendiTabla, Nap, Ora, Hetirend, HetirendAzonosito, true, Model, "", tanora.OriginalHivCsoportID);
 
                     foreach (var InTanora in Model.Tanorak.Where(x => x.OriginalHivCsoportID == tanora.OriginalHivCsoportID && x.HivCsoportID != tanora.OriginalHivCsoportID))
                     {
+                        tmpOrarendiTabla = Model.OrarendiTablak.Where(x => x.HivEntitasID == InTanora.HivCsoportID && x.EntitasTipus == 4).Single().OraHelyek;
                         tmpOrarendiTabla = OraHelyBetetele(tmpOrarendiTabla, Nap, Ora, Hetirend, HetirendAzonosito, true, Model, "", InTanora.HivCsoportID);
                     }
                 }

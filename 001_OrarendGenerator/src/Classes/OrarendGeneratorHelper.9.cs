@@ -700,14 +700,18 @@ namespace OrarendGenerator.Classes
 
 							kimenet.AddLog("Tanóra: " + kimenet.TanoraNeve(tanora.HivID, NapId, OraId, HetirendId, OrarendTipusEnum.Tanora) + " / Nap: " + NapId + " / Ora:" + OraId + " / Hetirend: " + HetirendId + " / TeremId: " + Terem);
 
-							// Every other fractional lesson without a fixed day and period is put
-							// into the same day and period. It uses the rotation recorded in that
-							// lesson's own teacher table, and the room search result is written
-							// unchecked.
+							// Every other fractional lesson is put into the same day and period, in
+							// a rotation not yet taken there that is still free in that lesson's own
+							// table; a lesson with no such rotation is left for later. The room
+							// search result is written unchecked.
+							List<int> foglalt = new List<int> { HetirendId };
 							foreach (Tanora masiktanora in kimenet.Tanorak.Where(x => x.Oraszam % 1 != 0 && x.Oraszam > 0))
 							{
-
-								var hetir = kimenet.OrarendiTablak.Single(y => y.EntitasTipus == (int)OrarendTipusEnum.Tanora && y.HivEntitasID == masiktanora.HivID).OraHelyek.Where(x => x.Nap == NapId && x.Ora == OraId && x.Hetirend == HetirendId).Single().Hetirend;
+								OraHely szabad = kimenet.OrarendiTablak.Single(y => y.EntitasTipus == (int)OrarendTipusEnum.Tanora && y.HivEntitasID == masiktanora.HivID).OraHelyek.FirstOrDefault(x => x.Nap == NapId && x.Ora == OraId && x.Hetirend != 0 && !foglalt.Contains(x.Hetirend) && (x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.LehetsegesOra || x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KotelezoOra));
+								if (szabad == null)
+									continue;
+								var hetir = szabad.Hetirend;
+								foglalt.Add(hetir);
 								Terem = TeremSearch(kimenet, masiktanora, hetir, NapId, OraId);
 
 								kimenet = TanoraAdatokBetetel(kimenet, masiktanora.HivID, NapId, OraId, hetir, Terem);
