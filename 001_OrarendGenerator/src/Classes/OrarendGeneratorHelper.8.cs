@@ -130,8 +130,8 @@ namespace OrarendGenerator.Classes
                             );
                         Model.AddTanora(tanora2);
 
-                        // The grid is copied from the original lesson's Teacher- or Class-type
-                        // table and re-keyed to the new lesson. Single throws if there is none or
+                        // The grid is copied from the original lesson's own table (unplaced or placed)
+                        // and re-keyed to the new lesson. Single throws if there is none or
                         // more than one.
                         OrarendiTabla OrarendiTabla1 = new OrarendiTabla(Model.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora || x.EntitasTipus == (int)OrarendTipusEnum.Ures).Where(x => x.HivEntitasID == _tanora1.HivID).Single());
                         OrarendiTabla1.HivEntitasID = tanora1.HivID;

@@ -10,13 +10,6 @@ namespace OrarendGenerator.Classes
 	public partial class OrarendGeneratorHelper : IDisposable
 	{
 		/// <summary>
-		/// Main generation loop. Each pass picks the teacher table with the highest priority, takes
-		/// the one lesson tied to it and places it in a day, period, rotation and room. When
-		/// placement fails, it restores a saved Generator with raised ExtraPrioritas values and
-		/// retries. The method only ever returns a Generator, and errors are reported through
-		/// SzabalyList entries.
-		/// </summary>
-		/// <summary>
 		/// A table is kept only if its owner is among the model's entities of that type; code 1
 		/// is a placed lesson's table.
 		/// </summary>
@@ -42,6 +35,13 @@ namespace OrarendGenerator.Classes
 			}
 		}
 
+		/// <summary>
+		/// Main generation loop. Each pass picks the lesson table with the highest priority, takes
+		/// the one lesson tied to it and places it in a day, period, rotation and room. When
+		/// placement fails, it restores a saved Generator with raised ExtraPrioritas values and
+		/// retries. The method only ever returns a Generator, and errors are reported through
+		/// SzabalyList entries.
+		/// </summary>
 		public Generator OrarendGeneralas(Generator bemenet)
 		{
 			// This is reset on the input itself, so the copy made next and every error path that
@@ -97,7 +97,7 @@ namespace OrarendGenerator.Classes
 				kimenet = TanoraOrahelyFrissites(kimenet);
 				kimenet = PrioritasSzamolo(kimenet);
 				bool biztosmegorok = false;
-				// A teacher table at 900000 or above counts as having no possible slot because of
+				// A lesson table at 900000 or above counts as having no possible slot because of
 				// pre-booked lessons. Every such lesson is reported, and then generation stops
 				// before any placement.
 				foreach (OrarendiTabla xtabla in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora && x.Prioritas >= 900000).OrderByDescending(x => x.Prioritas))
@@ -236,7 +236,7 @@ namespace OrarendGenerator.Classes
 
 				try
 				{
-					// FirstOrDefault gives null when there are no teacher tables. The lookup below
+					// FirstOrDefault gives null when there are no lesson tables. The lookup below
 					// then throws and ends in the generic failure without a code.
 					tabla = kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora).OrderByDescending(x => x.Prioritas).FirstOrDefault();
 
@@ -587,9 +587,9 @@ namespace OrarendGenerator.Classes
 
 									}
 								}
-								// After a distinct-group fill, all teachers gain 100 and all
+								// After a distinct-group fill, all lesson tables gain 100 and all
 								// groups lose 50 on the live state, so later picks lean toward
-								// teacher tables.
+								// those lessons.
 								foreach (var elsodleges in kimenet.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Tanora))
 								{
 									elsodleges.ExtraPrioritas += 100;
