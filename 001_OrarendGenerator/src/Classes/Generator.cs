@@ -248,6 +248,16 @@ namespace OrarendGenerator
         //============ ORARENDI TABLAK==============
 
         /// <summary>
+        /// Whether tabla is the table of entity id of type tipus; a placed lesson's table (type 1)
+        /// is its lesson's table too.
+        /// </summary>
+        private static bool Tablaja(OrarendiTabla tabla, int tipus, int id)
+        {
+            return tabla.HivEntitasID == id && (tabla.EntitasTipus == tipus ||
+                tipus == (int)OrarendTipusEnum.Tanora && tabla.EntitasTipus == (int)OrarendTipusEnum.Ures);
+        }
+
+        /// <summary>
         /// One slot for every day, period and week rotation, all free.
         /// </summary>
         private List<OraHely> UresOrahelyek(Generator g)
@@ -280,10 +290,7 @@ namespace OrarendGenerator
             {
                 foreach (int id in entitas.Item2.ToList())
                 {
-                    // A placed lesson's table (type 1) is its table too.
-                    bool van = g.OrarendiTablak.Any(x => x.HivEntitasID == id && (x.EntitasTipus == entitas.Item1 ||
-                        entitas.Item1 == (int)OrarendTipusEnum.Tanora && x.EntitasTipus == (int)OrarendTipusEnum.Ures));
-                    if (!van)
+                    if (!g.OrarendiTablak.Any(x => Tablaja(x, entitas.Item1, id)))
                         g.AddOrarendiTabla(new OrarendiTabla(0, id, entitas.Item1, UresOrahelyek(g)));
                 }
             }
@@ -414,7 +421,7 @@ namespace OrarendGenerator
             reszek.Add(Tantargyak.Where(x => x.HivID == tanora.HivTantargyID).Select(x => x.Nev).FirstOrDefault());
             if (nap > 0 && tipus != OrarendTipusEnum.Terem)
             {
-                OrarendiTabla tabla = OrarendiTablak.FirstOrDefault(x => x.HivEntitasID == tanora.HivID && (x.EntitasTipus == (int)OrarendTipusEnum.Tanora || x.EntitasTipus == (int)OrarendTipusEnum.Ures));
+                OrarendiTabla tabla = OrarendiTablak.FirstOrDefault(x => Tablaja(x, (int)OrarendTipusEnum.Tanora, tanora.HivID));
                 OraHely orahely = tabla?.OraHelyek.FirstOrDefault(x => x.Nap == nap && x.Ora == ora && x.Hetirend == hetirend);
                 if (orahely != null && orahely.HivTeremID > 0)
                     reszek.Add(Termek.Where(x => x.HivID == orahely.HivTeremID).Select(x => x.Nev).FirstOrDefault());
@@ -432,8 +439,7 @@ namespace OrarendGenerator
         /// </summary>
         private int SzabadHelyek(int tipus, int id)
         {
-            List<OrarendiTabla> tablak = OrarendiTablak.Where(x => x.HivEntitasID == id && (x.EntitasTipus == tipus ||
-                tipus == (int)OrarendTipusEnum.Tanora && x.EntitasTipus == (int)OrarendTipusEnum.Ures)).ToList();
+            List<OrarendiTabla> tablak = OrarendiTablak.Where(x => Tablaja(x, tipus, id)).ToList();
             if (tablak.Count != 1)
                 return -1;
             return tablak[0].OraHelyek.Count(x => x.Hetirend == 0 && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.VeglegesenUresOra);
