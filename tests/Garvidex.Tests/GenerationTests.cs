@@ -65,6 +65,25 @@ namespace Garvidex.Tests
             Assert.DoesNotContain(helyek, x => x.Item2 == 1 && (x.Item1.HivOsztalyID == osztaly || x.Item1.HivCsoportID > 0));
         }
 
+        [Fact]
+        public void ParallelGroupJoinsASlotOnlyWhereItsTeacherIsFree()
+        {
+            // Nagy Béla teaches the second English group and history in 9.B; history in 9.B and
+            // the first English group may only use the first period of Monday and Tuesday.
+            Generator og = Iskola.Importalt();
+            int tortenelem = og.Tantargyak.Single(x => x.Nev == "Történelem").HivID;
+            foreach (Tanora tanora in og.Tanorak.Where(x => x.HivTantargyID == tortenelem && x.HivOsztalyID == og.Osztalyok[1].HivID || x.HivCsoportID == og.Csoportok[0].HivID))
+                foreach (OraHely orahely in Iskola.Tabla(og, OrarendTipusEnum.Tanora, tanora.HivID).OraHelyek.Where(x => x.Nap > 2 || x.Ora > 1))
+                    orahely.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra;
+
+            Generator eredmeny = Futtat(og);
+
+            Assert.True(eredmeny.Kesz, string.Join("; ", eredmeny.SzabalyList));
+            var helyek = Elhelyezett(eredmeny);
+            Assert.Equal(og.Tanorak.Sum(x => x.Oraszam), helyek.Count);
+            Assert.Equal(helyek.Count, helyek.Select(x => x.Item1.HivPedagogusID + "/" + x.Item2 + "/" + x.Item3).Distinct().Count());
+        }
+
         /// <summary>
         /// A school where a run gets stuck: both mathematics lessons of one teacher may only use
         /// the same three slots, one a day.

@@ -36,6 +36,20 @@ namespace OrarendGenerator.Classes
 		}
 
 		/// <summary>
+		/// Whether a lesson of a sibling group may join a slot: its teacher and the room TeremSearch
+		/// gives it are free from period elsoOra to utolsoOra, in the rotation and in every week
+		/// (rotation 0). A slot counts as taken where the table fold treats it as not possible.
+		/// </summary>
+		private bool DisztinktTanoraSzabad(Generator kimenet, Tanora tanora, int Nap, int elsoOra, int utolsoOra, int Hetirend)
+		{
+			int terem = TeremSearch(kimenet, tanora, Hetirend, Nap, elsoOra);
+			return terem > 0 && kimenet.OrarendiTablak
+				.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Pedagogus && x.HivEntitasID == tanora.HivPedagogusID || x.EntitasTipus == (int)OrarendTipusEnum.Terem && x.HivEntitasID == terem)
+				.SelectMany(x => x.OraHelyek.Where(y => y.Nap == Nap && y.Ora >= elsoOra && y.Ora <= utolsoOra && (y.Hetirend == Hetirend || y.Hetirend == 0)))
+				.All(y => OrahelyStatuszCompare(y.OraHelyStatusz, OrarendSzerkesztoOraHelyStatusz.LehetsegesOra) != OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra);
+		}
+
+		/// <summary>
 		/// Main generation loop. Each pass picks the lesson table with the highest priority, takes
 		/// the one lesson tied to it and places it in a day, period, rotation and room. When
 		/// placement fails, it restores a saved Generator with raised ExtraPrioritas values and
@@ -439,10 +453,11 @@ namespace OrarendGenerator.Classes
 
 									try
 									{
-										// First throws when no sibling lesson qualifies. The empty
-										// catch ignores that, and the count check then ends the
-										// loop.
-										Tanora distincttanora = kimenet.Tanorak.Where(x => x.HivCsoportID > 0 && lehetsegescsoportok.Any(y => y.HivID == x.HivCsoportID) && !tanarok.Contains(x.HivPedagogusID) && !csoportok.Contains(x.HivCsoportID)).OrderByDescending(x => kimenet.OrarendiTablak.Single(y => (y.EntitasTipus == (int)OrarendTipusEnum.Tanora || y.EntitasTipus == (int)OrarendTipusEnum.Ures) && y.HivEntitasID == x.HivID).Prioritas).First();
+										// First throws when no sibling lesson qualifies; one whose
+										// teacher or room is taken in these periods does not. The
+										// empty catch ignores that, and the count check then ends
+										// the loop.
+										Tanora distincttanora = kimenet.Tanorak.Where(x => x.HivCsoportID > 0 && lehetsegescsoportok.Any(y => y.HivID == x.HivCsoportID) && !tanarok.Contains(x.HivPedagogusID) && !csoportok.Contains(x.HivCsoportID) && DisztinktTanoraSzabad(kimenet, x, NapId, OraId, Math.Min(OraId + 1, kimenet.Intezmeny.LegutolsoOra), HetirendId)).OrderByDescending(x => kimenet.OrarendiTablak.Single(y => (y.EntitasTipus == (int)OrarendTipusEnum.Tanora || y.EntitasTipus == (int)OrarendTipusEnum.Ures) && y.HivEntitasID == x.HivID).Prioritas).First();
 										Terem = TeremSearch(kimenet, distincttanora, HetirendId, NapId, OraId);
 										if (Terem > 0)
 										{
@@ -569,7 +584,7 @@ namespace OrarendGenerator.Classes
 
 									try
 									{
-										Tanora distincttanora = kimenet.Tanorak.Where(x => x.HivCsoportID > 0 && lehetsegescsoportok.Any(y => y.HivID == x.HivCsoportID) && !tanarok.Contains(x.HivPedagogusID) && !csoportok.Contains(x.HivCsoportID)).OrderByDescending(x => kimenet.OrarendiTablak.Single(y => (y.EntitasTipus == (int)OrarendTipusEnum.Tanora || y.EntitasTipus == (int)OrarendTipusEnum.Ures) && y.HivEntitasID == x.HivID).Prioritas).First();
+										Tanora distincttanora = kimenet.Tanorak.Where(x => x.HivCsoportID > 0 && lehetsegescsoportok.Any(y => y.HivID == x.HivCsoportID) && !tanarok.Contains(x.HivPedagogusID) && !csoportok.Contains(x.HivCsoportID) && DisztinktTanoraSzabad(kimenet, x, NapId, OraId, OraId, HetirendId)).OrderByDescending(x => kimenet.OrarendiTablak.Single(y => (y.EntitasTipus == (int)OrarendTipusEnum.Tanora || y.EntitasTipus == (int)OrarendTipusEnum.Ures) && y.HivEntitasID == x.HivID).Prioritas).First();
 										Terem = TeremSearch(kimenet, distincttanora, HetirendId, NapId, OraId);
 										if (Terem > 0)
 										{
