@@ -33,6 +33,19 @@ namespace Garvidex.Tests
         }
 
         [Fact]
+        public void TeachersWhoShareANameGetASheetEachWithTheirBirthDate()
+        {
+            Generator og = new Generator(Eredmeny);
+            og.Pedagogusok.Single(x => x.Nev == "Nagy Béla").Nev = "Kiss Anna";
+
+            ExcelPackage csomag = ExportOrarend.Export(og, new ExcelPackage(), OrarendTipusEnum.Pedagogus);
+
+            Assert.NotNull(csomag);
+            Assert.Equal(new[] { "Kiss Anna (1980.05.12)", "Kiss Anna (1975.01.03)", "Tóth Csilla" }, csomag.Workbook.Worksheets.Select(x => x.Name));
+            Assert.Contains("Történelem", string.Join("", csomag.Workbook.Worksheets["Kiss Anna (1975.01.03)"].Cells.Select(x => x.Value)));
+        }
+
+        [Fact]
         public void KretaSheetListsEverySlotAndLeavesAMissingRoomEmpty()
         {
             Generator og = new Generator(Eredmeny);

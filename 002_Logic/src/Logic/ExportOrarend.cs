@@ -16,8 +16,9 @@ namespace Logic {
 	public class ExportOrarend {
 		/// <summary>
 		/// Saves the package and returns it, or returns null if any step throws, so the caller must
-		/// check for null. Worksheet names come from entity names, so two entities with the same
-		/// name make the whole export fail.
+		/// check for null. Worksheet names come from entity names; teachers who share a name are
+		/// told apart by their birth date, written after the name as the allocation import reads it,
+		/// e.g. "Kiss Anna (1975.03.02)".
 		/// </summary>
 		public static ExcelPackage Export(Generator OG, ExcelPackage package, OrarendTipusEnum tipus) {
 			Generator data = new Generator(OG);
@@ -32,7 +33,8 @@ namespace Logic {
 						break;
 					case OrarendTipusEnum.Pedagogus:
 						foreach (Pedagogus pedagogus in OG.Pedagogusok.OrderBy(x => x.Nev)) {
-							ExcelWorksheet worksheet = package.Workbook.Worksheets.Add(pedagogus.Nev);
+							string nev = OG.Pedagogusok.Count(x => x.Nev == pedagogus.Nev) > 1 ? pedagogus.Nev + " (" + pedagogus.SzuletesiDatum.ToString("yyyy.MM.dd") + ")" : pedagogus.Nev;
+							ExcelWorksheet worksheet = package.Workbook.Worksheets.Add(nev);
 							worksheet = OrarendLap(OG, pedagogus.HivID, tipus, worksheet);
 						}
 						break;
