@@ -84,6 +84,48 @@ namespace Garvidex.Tests
             Assert.Equal(helyek.Count, helyek.Select(x => x.Item1.HivPedagogusID + "/" + x.Item2 + "/" + x.Item3).Distinct().Count());
         }
 
+        [Fact]
+        public void ParallelSetTaughtByOneTeacherEndsWithEveryHourPlaced()
+        {
+            // Tóth Csilla teaches both English groups of the parallel set, so no pair of its
+            // lessons can share a slot; the split gives up on them instead of trying for ever.
+            object[][] felosztas = Iskola.Tantargyfelosztas.Select(x => x.ToArray()).ToArray();
+            felosztas[6][4] = "Tóth Csilla";
+            Generator og = new Generator();
+            og = ImportPedagogus.Import(og, Iskola.Munkafuzet(Iskola.Pedagogusok));
+            og = ImportTerem.Import(og, Iskola.Munkafuzet(Iskola.Termek));
+            og = ImportOsztaly.Import(og, Iskola.Munkafuzet(Iskola.Osztalyok));
+            og = ImportCsoport.Import(og, Iskola.Munkafuzet(Iskola.Csoportok));
+            og = ImportTantargyfelosztas.Import(og, Iskola.Munkafuzet(felosztas));
+            og.TanorakAznapiBeallitasa();
+            og = Iskola.Besorolas(og);
+            og.DefaultOrarendiTablakGen(og);
+
+            var futas = System.Threading.Tasks.Task.Run(() => Futtat(og));
+            Assert.True(futas.Wait(TimeSpan.FromSeconds(60)), "the run did not end");
+
+            Generator eredmeny = futas.Result;
+            Assert.True(eredmeny.Kesz, string.Join("; ", eredmeny.SzabalyList));
+            var helyek = Elhelyezett(eredmeny);
+            Assert.Equal(og.Tanorak.Sum(x => x.Oraszam), helyek.Count);
+            Assert.Equal(helyek.Count, helyek.Select(x => x.Item1.HivPedagogusID + "/" + x.Item2 + "/" + x.Item3).Distinct().Count());
+        }
+
+        [Fact]
+        public void ThirdsOfAnHourStayWithThreeRotations()
+        {
+            Generator og = Iskola.Importalt();
+            foreach (string nev in new[] { "A hét", "B hét", "C hét" })
+                og.AddHetirend(new Hetirend(nev, og.Hetirendek.Count));
+            og.Tanorak[0].Oraszam = 1.33;
+            og.Tanorak[1].Oraszam = 2.67;
+            og.Tanorak[2].Oraszam = 1.5;
+
+            new OrarendGeneratorHelper().NemMegfeleloOraszamokJavitasa(og);
+
+            Assert.Equal(new[] { 1.33, 2.67, 1 }, og.Tanorak.Take(3).Select(x => x.Oraszam));
+        }
+
         /// <summary>
         /// A school where a run gets stuck: both mathematics lessons of one teacher may only use
         /// the same three slots, one a day.

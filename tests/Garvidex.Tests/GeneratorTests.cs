@@ -1,6 +1,7 @@
 using OrarendGenerator;
 using OrarendGenerator.Classes;
 using OrarendGenerator.Enums;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using Xunit;
@@ -38,6 +39,41 @@ namespace Garvidex.Tests
             Generator masodik = new Generator();
             masodik.LoadModelByXml(Encoding.UTF8.GetBytes(betoltott.SaveToXML(true)));
             Assert.Equal(og.PedagogusTermek.Count, masodik.PedagogusTermek.Count);
+        }
+
+        [Fact]
+        public void SavedModelKeepsRotationStatusesFractionalHoursAndRoomLinks()
+        {
+            Generator og = Iskola.Importalt();
+            og.AddHetirend(new Hetirend("A hét", 1));
+            og.AddHetirend(new Hetirend("B hét", 2));
+            og.OrarendiTablak = new System.Collections.Generic.List<OrarendiTabla>();
+            og.DefaultOrarendiTablakGen(og);
+            int osztaly = og.Osztalyok.Single(x => x.Nev == "9.A").HivID;
+            Iskola.Tabla(og, OrarendTipusEnum.Osztaly, osztaly).OraHelyek.Single(x => x.Nap == 2 && x.Ora == 3 && x.Hetirend == 1).OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra;
+            og.Tanorak.First().Oraszam = 1.5;
+            og.Tantargyfelosztasok.First().Oraszam = 1.5;
+            og.AddTantargyfelosztasTermek(new TantargyfelosztasTermek(1, og.Tantargyfelosztasok.First().HivID, og.Termek.First().HivID));
+            og.PedagogusTermek = null;
+
+            // Saved where the decimal separator is a comma, loaded where it is a point.
+            CultureInfo kultura = CultureInfo.CurrentCulture;
+            string xml;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("hu-HU");
+                xml = og.SaveToXML(true);
+            }
+            finally { CultureInfo.CurrentCulture = kultura; }
+            Generator betoltott = new Generator();
+            betoltott.LoadModelByXml(Encoding.UTF8.GetBytes(xml));
+
+            Assert.All(Iskola.Tabla(betoltott, OrarendTipusEnum.Osztaly, osztaly).OraHelyek,
+                x => Assert.Equal(x.Nap == 2 && x.Ora == 3 && x.Hetirend == 1 ? OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra : OrarendSzerkesztoOraHelyStatusz.LehetsegesOra, x.OraHelyStatusz));
+            Assert.Equal(1.5, betoltott.Tanorak.First().Oraszam);
+            Assert.Equal(1.5, betoltott.Tantargyfelosztasok.First().Oraszam);
+            Assert.Equal(og.TantargyfelosztasTermek.Select(x => x.TantargyfelosztasID), betoltott.TantargyfelosztasTermek.Select(x => x.TantargyfelosztasID));
+            Assert.Empty(new PedagogusTermek().LoadFromXML(Encoding.UTF8.GetBytes(xml)));
         }
 
         [Fact]

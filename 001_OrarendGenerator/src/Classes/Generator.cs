@@ -236,10 +236,8 @@ namespace OrarendGenerator
             OsztalyTermek = new OsztalyTerem().LoadFromXML(file);
             CsoportTermek = new CsoportTerem().LoadFromXML(file);
             TantargyTermek = new TantargyTerem().LoadFromXML(file);
-            // The root element of these two lists has the record's name and reads as a record
-            // with id -1.
-            PedagogusTermek = new PedagogusTermek().LoadFromXML(file).Where(x => x.HivID != -1).ToList();
-            TantargyfelosztasTermek = new TantargyfelosztasTermek().LoadFromXML(file).Where(x => x.HivID != -1).ToList();
+            PedagogusTermek = new PedagogusTermek().LoadFromXML(file);
+            TantargyfelosztasTermek = new TantargyfelosztasTermek().LoadFromXML(file);
             OrarendiTablak = new List<OrarendiTabla>();
             DefaultOrarendiTablakGen(this);
             OrarendiTablak = new OrarendiTabla().LoadFromXML(file, this);

@@ -118,7 +118,7 @@ namespace OrarendGenerator.Classes
                 while (reader.ReadToFollowing("OrarendiHely"))
                 {
                     // Attributes are read by position, not by name, so their order must stay
-                    // EntitasID, EntitasTipus, Nap, Ora, Statusz, as SaveToXML writes them. A
+                    // EntitasID, EntitasTipus, Nap, Ora, Statusz, Hetirend, as SaveToXML writes them. A
                     // non-numeric value makes int.Parse throw outside the try below, which ends
                     // the whole load.
                     reader.MoveToFirstAttribute();
@@ -168,13 +168,14 @@ namespace OrarendGenerator.Classes
                     {
                         mirestatusz = OrarendSzerkesztoOraHelyStatusz.LehetsegesOra;
                     }
+                    // Hetirend follows Statusz; an entry without it sets every week pattern's slot
+                    // with that day and hour.
+                    int? hetirend = reader.MoveToNextAttribute() && !reader.Value.Equals("") ? int.Parse(reader.Value) : (int?)null;
                     try
                     {
                         // Single throws when no table, or more than one, matches the entity ID and
-                        // type. The empty catch then skips just this element. The Nap/Ora filter
-                        // ignores Hetirend, so one saved entry sets every week pattern's slot with
-                        // that day and hour.
-                        foreach (var item in g.OrarendiTablak.Where(x => x.HivEntitasID == this.HivEntitasID && x.EntitasTipus == EntitasTipus).Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora))
+                        // type. The empty catch then skips just this element.
+                        foreach (var item in g.OrarendiTablak.Where(x => x.HivEntitasID == this.HivEntitasID && x.EntitasTipus == EntitasTipus).Single().OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora && (hetirend == null || x.Hetirend == hetirend)))
                         {
                             // Statuses are changed in place on the tables held by g. Slots not
                             // listed in the file keep their current status rather than being
@@ -203,16 +204,17 @@ namespace OrarendGenerator.Classes
                 // they are.
                 foreach (OrarendiTabla tabla in g.OrarendiTablak.Where(x => x.OraHelyek.Any(y => y.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.LehetsegesOra)))
                 {
-                    // Only Hetirend 0 slots that differ from LehetsegesOra are written. For
-                    // example, a slot with Nap 2, Ora 4 and Statusz KotelezoOra is saved once, and
-                    // on load it is applied to all slots with Nap 2 and Ora 4 in that table.
-                    foreach (OraHely orahely in tabla.OraHelyek.Where(x => x.Hetirend == 0 && x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.LehetsegesOra ))
+                    // Every slot that differs from LehetsegesOra is written with its week pattern.
+                    // For example, a slot with Nap 2, Ora 4, Hetirend 1 and Statusz KotelezoOra
+                    // is applied on load to that slot alone.
+                    foreach (OraHely orahely in tabla.OraHelyek.Where(x => x.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.LehetsegesOra ))
                     {
                         XElement model = new XElement("OrarendiHely", new XAttribute("EntitasID", tabla.HivEntitasID.ToString()),
                             new XAttribute("EntitasTipus", tabla.EntitasTipus.ToString()),
                             new XAttribute("Nap", orahely.Nap.ToString()),
                             new XAttribute("Ora", orahely.Ora.ToString()),
-                            new XAttribute("Statusz", orahely.OraHelyStatusz.ToString()));
+                            new XAttribute("Statusz", orahely.OraHelyStatusz.ToString()),
+                            new XAttribute("Hetirend", orahely.Hetirend.ToString()));
                         innerstring = innerstring + "\n" + model.ToString();
                     }
                 }

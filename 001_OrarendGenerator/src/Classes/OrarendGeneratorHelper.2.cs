@@ -14,7 +14,7 @@ namespace OrarendGenerator.Classes
             UtkozoOraszamResponse adatok = AdatokUtkozoDisztinktCsoportokhoz(Model, tanora);
             Random random = new Random();
 
-            List<Tuple<PrioTanora, PrioTanora>> tlist = null;
+            List<Tuple<PrioTanora, PrioTanora>> tlist = new List<Tuple<PrioTanora, PrioTanora>>();
             if (adatok.Csoportok.Count() == 2)
                 tlist = UtkozoGeneralasKetCsoportra(adatok);
 
@@ -89,12 +89,12 @@ namespace OrarendGenerator.Classes
                     IEnumerable<OraHely> hely;
                     hely = otabla.OraHelyek.Where(x => x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.LehetsegesOra || x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KotelezoOra);
                     // With no candidate, random.Next(0) returns 0 and ElementAt(0) throws. The
-                    // catch then continues and the selection is tried again.
+                    // catch then leaves the lesson with the hours it has left.
                     oh = hely.ElementAt(random.Next(hely.Count()));
                 }
                 catch
                 {
-                    continue;
+                    break;
                 }
                 if (oh == null)
                     continue;
@@ -114,11 +114,11 @@ namespace OrarendGenerator.Classes
                 {
                     Tanora csoport2tanora = Model.Tanorak.Where(y => y.HivCsoportID == c.HivID).First();
                     termid = 0;
-                    // TeremSearch is repeated while termid is still 0 and TeremGood reports false
-                    // for the following hour.
+                    // TeremSearch is repeated for the other group's lesson while termid is still 0
+                    // and TeremGood reports false for the following hour.
                     while (termid == 0 && !TeremGood(Model, 0, oh.Nap, oh.Ora + 1, termid))
                     {
-                        termid = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
+                        termid = TeremSearch(Model, csoport2tanora, 0, oh.Nap, oh.Ora);
                     }
                     Model = TanoraAdatokBetetel(Model, csoport2tanora.HivID, oh.Nap, oh.Ora, 0, termid);
                 }
@@ -143,7 +143,7 @@ namespace OrarendGenerator.Classes
                 }
                 catch
                 {
-                    continue;
+                    break;
                 }
                 if (oh == null)
                     continue;
@@ -285,12 +285,19 @@ namespace OrarendGenerator.Classes
             int loop = 0;
             while (true)
             {
-                // Pairing repeats until every first-group lesson has a second-group partner. The
-                // loop exits only at this check.
-                if (uelem.Any(x => x.Item2 == null) == false)
+                // Pairing repeats until every first-group lesson has a second-group partner, or
+                // each second-group lesson has had a round to be tried first.
+                if (uelem.Any(x => x.Item2 == null) == false || loop >= lastelem.Count)
                     break;
+                // Every round after the first starts from the untouched relem copies, so no
+                // second-group lesson is paired twice.
+                if (loop > 0)
+                    uelem = relem.Select(x => new Tuple<PrioTanora, PrioTanora>(new PrioTanora(new Tanora(x.Item1.Tanora), x.Item1.Prio), null)).ToList();
                 foreach (var prelem in lastelem.OrderByDescending(x => x.Prio))
                 {
+                    // Once every first-group lesson has a partner, the rest stay unpaired.
+                    if (uelem.Any(x => x.Item2 == null) == false)
+                        break;
                     bool hibafelt = false;
                     foreach (var item in uelem.Where(x => x.Item2 == null))
                     {
@@ -324,7 +331,8 @@ namespace OrarendGenerator.Classes
                 }
                 loop++;
             }
-            return uelem;
+            // Only complete pairs are handed on; a lesson left without a partner keeps its hours.
+            return uelem.Where(x => x.Item2 != null).ToList();
         }
         public Generator SwitcherForTanora(Generator Original, Generator Model, Tanora tanora)
         {

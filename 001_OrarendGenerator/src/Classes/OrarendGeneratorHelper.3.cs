@@ -338,16 +338,15 @@ namespace OrarendGenerator.Classes
                             var aktcsoport = g.Csoportok.Where(x => x.HivID == tanora.HivCsoportID).Single();
                             if (aktcsoport.DisztinktCsopID > 0)
                             {
-                                foreach (Csoport dcsoportelem in g.Csoportok.Where(x => x.DisztinktCsopID == aktcsoport.DisztinktCsopID))
+                                foreach (Csoport dcsoportelem in g.Csoportok.Where(x => x.DisztinktCsopID == aktcsoport.DisztinktCsopID && x.HivID != aktcsoport.HivID))
                                 {
                                     foreach (var tan2ora in g.Tanorak.Where(x => x.HivCsoportID == dcsoportelem.HivID && x.HivTantargyID == tanora.HivTantargyID && x.HivPedagogusID == tanora.HivPedagogusID))
                                     {
-                                        // The room is searched with the original lesson, and the
-                                        // result is then stored for each sibling lesson.
-                                        terem = TeremSearch(g, tanora, hetirend, nap, ora);
+                                        // The room is searched for each sibling lesson.
+                                        terem = TeremSearch(g, tan2ora, hetirend, nap, ora);
                                         g = TanoraAdatokBetetel(g, tan2ora.HivID, nap, ora, hetirend, terem);
                                         list = g.SzabalyList.ToList();
-                                        list.Add(tanora.HivID + " / " + nap + " / " + ora + " / " + hetirend + " / " + terem );
+                                        list.Add(tan2ora.HivID + " / " + nap + " / " + ora + " / " + hetirend + " / " + terem );
                                         g.SzabalyList = list;
                                     }
                                 }

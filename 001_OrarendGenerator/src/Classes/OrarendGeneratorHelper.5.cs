@@ -348,7 +348,8 @@ namespace OrarendGenerator.Classes
 
         /// <summary>
         /// Removes a placement by resetting the slot to LehetsegesOra in the lesson, teacher,
-        /// subject, class, group and room tables. Only slot statuses change: Oraszam, TobbOraSzam
+        /// subject, class, group and room tables, and in the tables a group lesson's placement
+        /// marked. Only slot statuses change: Oraszam, TobbOraSzam
         /// and the lesson table's EntitasTipus are left as they are.
         /// </summary>
         private Generator TanoraAdatokKivetel(Generator Model, int hivTanoraID, int Nap, int Ora, int Hetirend)
@@ -374,6 +375,17 @@ namespace OrarendGenerator.Classes
             if (tanora.HivCsoportID > 0)
                 Model.OrarendiTablak.Where(x => x.HivEntitasID == tanora.HivCsoportID && x.EntitasTipus == 4).Single()
             .OraHelyek.Where(x => x.Nap == Nap && x.Ora == Ora && x.Hetirend == Hetirend).Single().OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.LehetsegesOra;
+
+            // A group lesson's placement also marked the source group and the groups split from
+            // it, and the classes of its parallel set or of its group; these are freed as well.
+            var csop = Model.Csoportok.Where(x => x.HivID == tanora.HivCsoportID).FirstOrDefault();
+            foreach (OraHely item in Model.OrarendiTablak.Where(x =>
+                    x.EntitasTipus == 4 && tanora.OriginalHivCsoportID > 0 && (x.HivEntitasID == tanora.OriginalHivCsoportID || Model.Tanorak.Any(y => y.OriginalHivCsoportID == tanora.OriginalHivCsoportID && y.HivCsoportID == x.HivEntitasID))
+                    || x.EntitasTipus == 5 && csop != null && (csop.DisztinktCsopID > 0
+                        ? Model.DisztinktCsoportOsztalyok.Any(y => y.DisztinktCsopID == csop.DisztinktCsopID && y.OsztalyID == x.HivEntitasID)
+                        : Model.CsoportOsztalyok.Any(y => y.CsoportID == tanora.HivCsoportID && y.OsztalyID == x.HivEntitasID)))
+                .SelectMany(x => x.OraHelyek).Where(x => x.Nap == Nap && x.Ora == Ora && x.Hetirend == Hetirend))
+                item.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.LehetsegesOra;
 
             Model.OrarendiTablak.Where(x => x.HivEntitasID == tanorahely.HivTeremID && x.EntitasTipus == 6)
                     .Single()

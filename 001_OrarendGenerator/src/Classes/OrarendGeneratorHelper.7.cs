@@ -410,7 +410,7 @@ namespace OrarendGenerator.Classes
                 // are floored, so 2.25 becomes 2.
                 if (hetirendszam == 2 && (tanora.Oraszam % 1 != 0 && tanora.Oraszam % 1 != 0.5))
                     tanora.Oraszam = Math.Floor(tanora.Oraszam);
-                if (hetirendszam == 3 && (tanora.Oraszam % 1 != 0 && Math.Round(tanora.Oraszam % 1, 2) != 0.33 && Math.Round(tanora.Oraszam % 1, 2) != 0.66))
+                if (hetirendszam == 3 && (tanora.Oraszam % 1 != 0 && Math.Round(tanora.Oraszam % 1, 2) != 0.33 && Math.Round(tanora.Oraszam % 1, 2) != 0.66 && Math.Round(tanora.Oraszam % 1, 2) != 0.67))
                     tanora.Oraszam = Math.Floor(tanora.Oraszam);
                 if (hetirendszam == 4 && (tanora.Oraszam % 1 != 0 && tanora.Oraszam % 1 != 0.25 && tanora.Oraszam % 1 != 0.5 && tanora.Oraszam % 1 != 0.75))
                     tanora.Oraszam = Math.Floor(tanora.Oraszam);

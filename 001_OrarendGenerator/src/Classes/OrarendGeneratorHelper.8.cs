@@ -16,9 +16,10 @@ namespace OrarendGenerator.Classes
                 Model.Tanorak
                 .Where(x => x.Oraszam > 0)
                 .Where(x => NemDisztinkTanarDisztinktCsoport(Model, x.HivCsoportID)).ToList();
-            // The loop ends only when every split-eligible lesson has reached zero hours. Each
-            // pass splits pairs only when the lesson has exactly two groups, so a lesson with any
-            // other group count keeps its hours and the loop does not end.
+            // The loop ends when every split-eligible lesson has reached zero hours or could not
+            // be split. Each pass splits pairs only when the lesson has exactly two groups; a
+            // lesson with any other group count, or with no pair formed, is left as it is.
+            List<int> nemSzetszedheto = new List<int>();
             while (tanoras.Sum(x => x.Oraszam) > 0)
             {
                 // First rather than FirstOrDefault is safe here because the positive sum
@@ -31,6 +32,8 @@ namespace OrarendGenerator.Classes
                 if (UtkozoAdatok.Csoportok.Count() == 2) //pontosan 2 csoport tartozik a tanórához
                 {
                     DisztinktCsoportok1 = UtkozoGeneralasKetCsoportra(UtkozoAdatok);
+                    if (DisztinktCsoportok1.Count == 0)
+                        nemSzetszedheto.Add(tanora.HivID);
 
                     foreach (var DisztinktCsoportPar in DisztinktCsoportok1)
                     {
@@ -162,11 +165,13 @@ namespace OrarendGenerator.Classes
                         #endregion csere generálása
                     }
                 }
+                else
+                    nemSzetszedheto.Add(tanora.HivID);
 
                 // Rebuilt from Model because the new lessons have just been added and counts have
                 // changed. Reusing the old list would miss both changes.
                 tanoras = new List<Tanora>();
-                foreach (var t in Model.Tanorak.Where(x => x.Oraszam > 0))
+                foreach (var t in Model.Tanorak.Where(x => x.Oraszam > 0 && !nemSzetszedheto.Contains(x.HivID)))
                 {
                     if (NemDisztinkTanarDisztinktCsoport(Model, t.HivCsoportID)) tanoras.Add(t);
                 }

@@ -542,6 +542,7 @@ namespace OrarendGenerator.Classes
 									manualis.OrarendiTablak.Where(x => x.HivID == xtabla.HivID).FirstOrDefault().ExtraPrioritas += 100000;
 								}
 								kimenet = new Generator(manualis);
+								manualis2 = new Generator(kimenet);
 								loepteto = 0;
 							}
 							if (oraszamOsszesen < korabbiOraszam)
@@ -703,6 +704,7 @@ namespace OrarendGenerator.Classes
 										manualis.OrarendiTablak.Where(x => x.HivID == xtabla.HivID).FirstOrDefault().ExtraPrioritas += 100000;
 									}
 									kimenet = new Generator(manualis);
+									manualis2 = new Generator(kimenet);
 									loepteto = 0;
 								}
 								if (oraszamOsszesen < korabbiOraszam)
@@ -717,8 +719,8 @@ namespace OrarendGenerator.Classes
 
 							// Every other fractional lesson is put into the same day and period, in
 							// a rotation not yet taken there that is still free in that lesson's own
-							// table; a lesson with no such rotation is left for later. The room
-							// search result is written unchecked.
+							// table and has a free room; a lesson with no such rotation or room is
+							// left for later.
 							List<int> foglalt = new List<int> { HetirendId };
 							foreach (Tanora masiktanora in kimenet.Tanorak.Where(x => x.Oraszam % 1 != 0 && x.Oraszam > 0))
 							{
@@ -726,8 +728,10 @@ namespace OrarendGenerator.Classes
 								if (szabad == null)
 									continue;
 								var hetir = szabad.Hetirend;
-								foglalt.Add(hetir);
 								Terem = TeremSearch(kimenet, masiktanora, hetir, NapId, OraId);
+								if (Terem == 0)
+									continue;
+								foglalt.Add(hetir);
 
 								kimenet = TanoraAdatokBetetel(kimenet, masiktanora.HivID, NapId, OraId, hetir, Terem);
 

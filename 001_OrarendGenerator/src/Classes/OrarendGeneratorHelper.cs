@@ -116,9 +116,8 @@
 
             if (!ok)
             {
-                // This loop, unlike the check above, covers candidate slots of every week
-                // rotation.
-                foreach (OraHely oh in tabla.OraHelyek.Where(x => x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KotelezoOra || x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.LehetsegesOra))
+                // The same week-rotation-0 candidate slots that were checked above are filled.
+                foreach (OraHely oh in tabla.OraHelyek.Where(x => x.Hetirend == 0).Where(x => x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.KotelezoOra || x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.LehetsegesOra))
                 {
                     foreach (Tanora t in tanorak)
                     {
@@ -191,8 +190,9 @@
 
                 Csoport cs = Model.Csoportok.Where(x => x.HivID == tanora.HivCsoportID).Single();
 
-                // The picked group has the same DisztinktCsopID, so it is included here as well.
-                foreach (Csoport dcs in Model.Csoportok.Where(x => x.DisztinktCsopID == cs.DisztinktCsopID))
+                // The other groups of the picked group's DisztinktCsopID; the picked lesson is
+                // already placed.
+                foreach (Csoport dcs in Model.Csoportok.Where(x => x.DisztinktCsopID == cs.DisztinktCsopID && x.HivID != cs.HivID))
                 {                    
                     // Only the first lesson of each group is used. A group with no lesson makes
                     // First() throw.
@@ -201,7 +201,7 @@
                     tipus = 0;
                     while (tipus == 0 && !TeremGood(Model, 0, ii, oh.Ora + 1, tipus))
                     {
-                        tipus = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
+                        tipus = TeremSearch(Model, t, 0, oh.Nap, oh.Ora);
                     }
 
                     Model = TanoraAdatokBetetel(Model, t.HivID, ii, oh.Ora, 0, tipus);
@@ -279,26 +279,26 @@
                     Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora, 0, tipus);
                     Model = TanoraAdatokBetetel(Model, tanora.HivID, ii, oh.Ora + 1, 0, tipus);
                     // Counts down the remaining double periods. The parallel-group loop below
-                    // decrements the same counter once for each group.
+                    // counts down each parallel lesson's own counter.
                     tanora.DuplaOraszam--;
                     oh.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.VeglegesOra;
                     tabla.OraHelyek.Where(x => x.Nap == ii && x.Ora == oh.Ora + 1).Single().OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.VeglegesOra;
 
                     Csoport cs = Model.Csoportok.Where(x => x.HivID == tanora.HivCsoportID).Single();
 
-                    foreach (Csoport dcs in Model.Csoportok.Where(x => x.DisztinktCsopID == cs.DisztinktCsopID))
+                    foreach (Csoport dcs in Model.Csoportok.Where(x => x.DisztinktCsopID == cs.DisztinktCsopID && x.HivID != cs.HivID))
                     {
                         Tanora t = Model.Tanorak.Where(x => x.HivCsoportID == dcs.HivID).First();
 
                         tipus = 0;
                         while (tipus == 0 && !TeremGood(Model, 0, ii, oh.Ora + 1, tipus))
                         {
-                            tipus = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
+                            tipus = TeremSearch(Model, t, 0, oh.Nap, oh.Ora);
                         }
 
                         Model = TanoraAdatokBetetel(Model, t.HivID, ii, oh.Ora, 0, tipus);
                         Model = TanoraAdatokBetetel(Model, t.HivID, ii, oh.Ora + 1, 0, tipus);
-                        tanora.DuplaOraszam--;
+                        t.DuplaOraszam--;
                     }
                 }
                 else
@@ -321,16 +321,14 @@
 
                     Csoport cs = Model.Csoportok.Where(x => x.HivID == tanora.HivCsoportID).Single();
 
-                    foreach (Csoport dcs in Model.Csoportok.Where(x => x.DisztinktCsopID == cs.DisztinktCsopID))
+                    foreach (Csoport dcs in Model.Csoportok.Where(x => x.DisztinktCsopID == cs.DisztinktCsopID && x.HivID != cs.HivID))
                     {
                         Tanora t = Model.Tanorak.Where(x => x.HivCsoportID == dcs.HivID).First();
 
                         tipus = 0;
-                        // The room loop still tests the next period, Ora + 1, even though only one
-                        // period is placed here.
-                        while (tipus == 0 && !TeremGood(Model, 0, ii, oh.Ora + 1, tipus))
+                        while (tipus == 0 && !TeremGood(Model, 0, ii, oh.Ora, tipus))
                         {
-                            tipus = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
+                            tipus = TeremSearch(Model, t, 0, oh.Nap, oh.Ora);
                         }
 
                         Model = TanoraAdatokBetetel(Model, t.HivID, ii, oh.Ora, 0, tipus);
@@ -418,14 +416,14 @@
 
                 Csoport cs = Model.Csoportok.Where(x => x.HivID == tanora.HivCsoportID).Single();
 
-                foreach (Csoport dcs in Model.Csoportok.Where(x => x.DisztinktCsopID == cs.DisztinktCsopID))
+                foreach (Csoport dcs in Model.Csoportok.Where(x => x.DisztinktCsopID == cs.DisztinktCsopID && x.HivID != cs.HivID))
                 {
                     Tanora t = Model.Tanorak.Where(x => x.HivCsoportID == dcs.HivID).First();
 
                     tipus = 0;
-                    while (tipus == 0 && !TeremGood(Model, 0, ii, oh.Ora + 1, tipus))
+                    while (tipus == 0 && !TeremGood(Model, 0, ii, oh.Ora, tipus))
                     {
-                        tipus = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
+                        tipus = TeremSearch(Model, t, 0, oh.Nap, oh.Ora);
                     }
 
                     Model = TanoraAdatokBetetel(Model, t.HivID, ii, oh.Ora, 0, tipus);
@@ -473,12 +471,12 @@
                 try
                 {
                     // Each pass takes the first allowed slot still left. Marking it final below
-                    // keeps it from being chosen again.
+                    // keeps it from being chosen again; with none left the lesson keeps its hours.
                     oh = tabla.OraHelyek.Where(x => x.OraHelyStatusz == OrarendSzerkesztoOraHelyStatusz.LehetsegesOra).First();
                 }
                 catch
                 {
-                    continue;
+                    break;
                 }
 
                 int tipus = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
@@ -487,14 +485,14 @@
 
                 Csoport cs = Model.Csoportok.Where(x => x.HivID == tanora.HivCsoportID).Single();
 
-                foreach (Csoport dcs in Model.Csoportok.Where(x => x.DisztinktCsopID == cs.DisztinktCsopID))
+                foreach (Csoport dcs in Model.Csoportok.Where(x => x.DisztinktCsopID == cs.DisztinktCsopID && x.HivID != cs.HivID))
                 {
                     Tanora t = Model.Tanorak.Where(x => x.HivCsoportID == dcs.HivID).First();
 
                     tipus = 0;
-                    while (tipus == 0 && !TeremGood(Model, 0, oh.Nap, oh.Ora + 1, tipus))
+                    while (tipus == 0 && !TeremGood(Model, 0, oh.Nap, oh.Ora, tipus))
                     {
-                        tipus = TeremSearch(Model, tanora, 0, oh.Nap, oh.Ora);
+                        tipus = TeremSearch(Model, t, 0, oh.Nap, oh.Ora);
                     }
 
                     Model = TanoraAdatokBetetel(Model, t.HivID, oh.Nap, oh.Ora, 0, tipus);

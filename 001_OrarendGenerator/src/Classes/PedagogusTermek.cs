@@ -43,12 +43,11 @@ namespace OrarendGenerator.Classes
             using (XmlTextReader reader = new XmlTextReader(stream))
             {
                 reader.XmlResolver = null;
-                // Because the root element is also named "PedagogusTermek", the first match here
-                // is the root itself. Its missing attributes yield an extra record made from empty
-                // or leftover values.
+                // The root element is also named "PedagogusTermek"; having no attributes, it is
+                // passed over.
                 while (reader.ReadToFollowing("PedagogusTermek"))
                 {
-                    reader.MoveToFirstAttribute();
+                    if (!reader.MoveToFirstAttribute()) continue;
                     if (!reader.Value.Equals("")) this.HivID = int.Parse(reader.Value);
                     else this.HivID = -1;
                     reader.MoveToNextAttribute();

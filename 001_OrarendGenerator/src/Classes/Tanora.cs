@@ -4,6 +4,7 @@ using System.IO;
 using System.Xml.Linq;
 using System.Xml;
 using System;
+using System.Globalization;
 
 namespace OrarendGenerator.Classes
 {
@@ -149,9 +150,9 @@ namespace OrarendGenerator.Classes
                     else this.HivTeremIDs = new List<int>();
 
                     reader.MoveToNextAttribute();
-                    // Oraszam is a double, so fractional weekly hours such as 1.5 are allowed. An
-                    // empty value gives -1.
-                    if (!reader.Value.Equals("")) this.Oraszam = double.Parse(reader.Value);
+                    // Oraszam is a double, so fractional weekly hours such as 1.5 are allowed,
+                    // written with a point and read with a point or a comma. An empty value gives -1.
+                    if (!reader.Value.Equals("")) this.Oraszam = double.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                     else this.Oraszam = -1f;
                     reader.MoveToNextAttribute();
                     if (!reader.Value.Equals("")) this.ElhelyezesTavol = bool.Parse(reader.Value);
@@ -225,7 +226,7 @@ namespace OrarendGenerator.Classes
                         new XAttribute("OsztalyID", ot.HivOsztalyID.ToString()),
                         new XAttribute("CsoportID", ot.HivCsoportID.ToString()),
                         new XAttribute("TeremIDs", ot.HivTeremIDs.Count > 0 ? String.Join(",", ot.HivTeremIDs.Select(n => n.ToString()).ToArray()) : ""),
-                        new XAttribute("Oraszam", ot.Oraszam.ToString()),
+                        new XAttribute("Oraszam", ot.Oraszam.ToString(CultureInfo.InvariantCulture)),
                         new XAttribute("ElhelyezesTavol", ot.ElhelyezesTavol.ToString()),
                         new XAttribute("ElhelyezesKözel", ot.ElhelyezesKozel.ToString()),
                         new XAttribute("ElhelyezesDupla", ot.ElhelyezesDupla.ToString()),

@@ -3,6 +3,7 @@ using System.IO;
 using System.Xml.Linq;
 using System.Xml;
 using System;
+using System.Globalization;
 
 namespace OrarendGenerator.Classes
 {
@@ -75,7 +76,7 @@ namespace OrarendGenerator.Classes
                     if (!reader.Value.Equals("")) CsoportID = int.Parse(reader.Value);
                     else CsoportID = -1;
                     reader.MoveToNextAttribute();
-                    if (!reader.Value.Equals("")) Oraszam = double.Parse(reader.Value);
+                    if (!reader.Value.Equals("")) Oraszam = double.Parse(reader.Value.Replace(',', '.'), CultureInfo.InvariantCulture);
                     else Oraszam = -1;
                     // Aktiv is the last attribute and may be absent. The reader then stays on
                     // Oraszam, and bool.Parse of that number throws, so the catch treats the
@@ -116,7 +117,7 @@ namespace OrarendGenerator.Classes
                         new XAttribute("TantargyID", tfa.TantargyID.ToString()),
                         new XAttribute("OsztalyID", tfa.OsztalyID.ToString()),
                         new XAttribute("CsoportID", tfa.CsoportID.ToString()),
-                        new XAttribute("Oraszam", tfa.Oraszam.ToString()),
+                        new XAttribute("Oraszam", tfa.Oraszam.ToString(CultureInfo.InvariantCulture)),
                         new XAttribute("Aktiv", tfa.Aktiv.ToString())
                     );
                     ret = ret + "\n" + node.ToString();

@@ -42,10 +42,10 @@ namespace OrarendGenerator.Classes
             {
                 reader.XmlResolver = null;
                 // Matches elements named TantargyfelosztasTermek, which is also the name of the
-                // root element SaveToXML writes, so the root is read as a record too.
+                // root element SaveToXML writes; the root, having no attributes, is passed over.
                 while (reader.ReadToFollowing("TantargyfelosztasTermek"))
                 {
-                    reader.MoveToFirstAttribute();
+                    if (!reader.MoveToFirstAttribute()) continue;
                     if (!reader.Value.Equals(""))
                     {
                         this.HivID = Int32.Parse(reader.Value);
@@ -80,16 +80,11 @@ namespace OrarendGenerator.Classes
             }
             return newPedagogusTermek;
         }
-        /// <summary>
-        /// The null check is on PedagogusTermek, but the loop runs over TantargyfelosztasTermek.
-        /// </summary>
         public String SaveToXML(Generator g)
         {
             string text = "<TantargyfelosztasTermek>";
-            if (g.PedagogusTermek != null)
+            if (g.TantargyfelosztasTermek != null)
             {
-                // If this list is null while PedagogusTermek is not, the foreach throws
-                // NullReferenceException.
                 foreach (TantargyfelosztasTermek p in g.TantargyfelosztasTermek)
                 {
                     XElement text2 = new XElement("TantargyfelosztasTermek",
