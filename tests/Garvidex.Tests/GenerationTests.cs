@@ -65,6 +65,17 @@ namespace Garvidex.Tests
             Assert.DoesNotContain(helyek, x => x.Item2 == 1 && (x.Item1.HivOsztalyID == osztaly || x.Item1.HivCsoportID > 0));
         }
 
+        /// <summary>
+        /// The run ended, every hour of og is placed, and no teacher holds two lessons in a slot.
+        /// </summary>
+        private static void MindenOraTanarUtkozesNelkul(Generator og, Generator eredmeny)
+        {
+            Assert.True(eredmeny.Kesz, string.Join("; ", eredmeny.SzabalyList));
+            var helyek = Elhelyezett(eredmeny);
+            Assert.Equal(og.Tanorak.Sum(x => x.Oraszam), helyek.Count);
+            Assert.Equal(helyek.Count, helyek.Select(x => x.Item1.HivPedagogusID + "/" + x.Item2 + "/" + x.Item3).Distinct().Count());
+        }
+
         [Fact]
         public void ParallelGroupJoinsASlotOnlyWhereItsTeacherIsFree()
         {
@@ -78,10 +89,7 @@ namespace Garvidex.Tests
 
             Generator eredmeny = Futtat(og);
 
-            Assert.True(eredmeny.Kesz, string.Join("; ", eredmeny.SzabalyList));
-            var helyek = Elhelyezett(eredmeny);
-            Assert.Equal(og.Tanorak.Sum(x => x.Oraszam), helyek.Count);
-            Assert.Equal(helyek.Count, helyek.Select(x => x.Item1.HivPedagogusID + "/" + x.Item2 + "/" + x.Item3).Distinct().Count());
+            MindenOraTanarUtkozesNelkul(og, eredmeny);
         }
 
         [Fact]
@@ -91,24 +99,13 @@ namespace Garvidex.Tests
             // lessons can share a slot; the split gives up on them instead of trying for ever.
             object[][] felosztas = Iskola.Tantargyfelosztas.Select(x => x.ToArray()).ToArray();
             felosztas[6][4] = "Tóth Csilla";
-            Generator og = new Generator();
-            og = ImportPedagogus.Import(og, Iskola.Munkafuzet(Iskola.Pedagogusok));
-            og = ImportTerem.Import(og, Iskola.Munkafuzet(Iskola.Termek));
-            og = ImportOsztaly.Import(og, Iskola.Munkafuzet(Iskola.Osztalyok));
-            og = ImportCsoport.Import(og, Iskola.Munkafuzet(Iskola.Csoportok));
-            og = ImportTantargyfelosztas.Import(og, Iskola.Munkafuzet(felosztas));
-            og.TanorakAznapiBeallitasa();
-            og = Iskola.Besorolas(og);
-            og.DefaultOrarendiTablakGen(og);
+            Generator og = Iskola.Importalt(felosztas);
 
             var futas = System.Threading.Tasks.Task.Run(() => Futtat(og));
             Assert.True(futas.Wait(TimeSpan.FromSeconds(60)), "the run did not end");
 
             Generator eredmeny = futas.Result;
-            Assert.True(eredmeny.Kesz, string.Join("; ", eredmeny.SzabalyList));
-            var helyek = Elhelyezett(eredmeny);
-            Assert.Equal(og.Tanorak.Sum(x => x.Oraszam), helyek.Count);
-            Assert.Equal(helyek.Count, helyek.Select(x => x.Item1.HivPedagogusID + "/" + x.Item2 + "/" + x.Item3).Distinct().Count());
+            MindenOraTanarUtkozesNelkul(og, eredmeny);
         }
 
         [Fact]

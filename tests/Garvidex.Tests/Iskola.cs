@@ -86,16 +86,16 @@ namespace Garvidex.Tests
 
         /// <summary>
         /// The whole chain with the Hetirend step skipped, then the tables, as after the last
-        /// import step.
+        /// import step; felosztas stands in for the allocation where it is given.
         /// </summary>
-        public static Generator Importalt()
+        public static Generator Importalt(object[][] felosztas = null)
         {
             Generator og = new Generator();
             og = ImportPedagogus.Import(og, Munkafuzet(Pedagogusok));
             og = ImportTerem.Import(og, Munkafuzet(Termek));
             og = ImportOsztaly.Import(og, Munkafuzet(Osztalyok));
             og = ImportCsoport.Import(og, Munkafuzet(Csoportok));
-            og = ImportTantargyfelosztas.Import(og, Munkafuzet(Tantargyfelosztas));
+            og = ImportTantargyfelosztas.Import(og, Munkafuzet(felosztas ?? Tantargyfelosztas));
             og.TanorakAznapiBeallitasa();
             og = Besorolas(og);
             og.DefaultOrarendiTablakGen(og);
