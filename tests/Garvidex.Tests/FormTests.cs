@@ -1,4 +1,5 @@
 using OrarendGenerator;
+using OrarendGenerator.Classes;
 using OrarendGenerator.Enums;
 using System;
 using System.Collections.Generic;
@@ -106,6 +107,52 @@ namespace Garvidex.Tests
                 Assert.False(matek.Aktiv || angol.Aktiv);
                 Assert.Equal(4, matek.Oraszam);
                 Assert.Equal(2, angol.Oraszam);
+
+                // An inactive allocation whose teacher is inactive too is switched on again with
+                // its teacher.
+                Pedagogus tanar = og.Pedagogusok.Single(x => x.HivID == angol.PedagogusID);
+                tanar.Aktiv = false;
+                lista.SelectedItems.Clear();
+                lista.SelectedItems.Add(elem(angol.HivID));
+                Mezo<CheckBox>(form, "cbAktiv").Checked = true;
+                Assert.True(angol.Aktiv && tanar.Aktiv);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void TableEditorShowsRotationSlotsAndKeepsTheLessonsSettings()
+        {
+            Generator og = Iskola.Importalt();
+            og.AddHetirend(new Hetirend("A hét", 1));
+            og.AddHetirend(new Hetirend("B hét", 2));
+            og.OrarendiTablak = new List<OrarendiTabla>();
+            og.DefaultOrarendiTablakGen(og);
+            int osztaly = og.Osztalyok.Single(x => x.Nev == "9.A").HivID;
+            Iskola.Tabla(og, OrarendTipusEnum.Osztaly, osztaly).OraHelyek.Single(x => x.Nap == 2 && x.Ora == 3 && x.Hetirend == 2).OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra;
+            Tanora matek = og.Tanorak.Single(x => x.HivOsztalyID == osztaly && x.Oraszam == 3);
+            matek.LehetAznap = true;
+            using (BaseForm form = Urlap(og))
+            {
+                typeof(BaseForm).GetMethod("SetTabOrarenditablak", BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null).Invoke(form, null);
+                ComboBox tipus = Mezo<ComboBox>(form, "cbOrarendEntitasTipus");
+                ListBox lista = Mezo<ListBox>(form, "lbOrarendEntitasLista");
+                tipus.SelectedItem = "Osztály";
+
+                // With no class picked, the class slot button shows an error and the tab goes on.
+                typeof(BaseForm).GetMethod("OsztalyOrahelyeinekGeneralasa_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+                Assert.False(Mezo<bool>(form, "OnLoading"));
+
+                // One class's table: a slot of the last rotation shows its own status.
+                lista.SelectedItem = "9.A";
+                Assert.Equal("Nem szabad", form.GetAnyControlAt(Mezo<TableLayoutPanel>(form, "tlpOrarendiTabla"), 2, 3).Text);
+
+                // A lesson's double count leaves its same-day permission as it was.
+                tipus.SelectedItem = "Tanóra";
+                lista.SelectedItem = lista.Items.Cast<KeyValuePair<int, string>>().Single(x => x.Key == matek.HivID);
+                Mezo<NumericUpDown>(form, "ntbOrarendTanoraDupla").Value = 1;
+                Assert.Equal(1, matek.DuplaOraszam);
+                Assert.True(matek.LehetAznap);
                 form.Close();
             }
         }
@@ -132,6 +179,12 @@ namespace Garvidex.Tests
                 Assert.All(og.Csoportok, x => Assert.Equal(halmaz.HivID, x.DisztinktCsopID));
                 Assert.Equal(og.Osztalyok.Single(x => x.Nev == "9.A").HivID, Assert.Single(og.DisztinktCsoportOsztalyok).OsztalyID);
                 Assert.Equal(new[] { "9.A angol 1", "9.A angol 2" }, lista.Items.Cast<KeyValuePair<int, string>>().Select(x => x.Value));
+
+                // An inactive class picked for the set is linked like an active one.
+                og.Osztalyok.Single(x => x.Nev == "9.B").Aktiv = false;
+                lista.SelectedItem = lista.Items.Cast<KeyValuePair<int, string>>().First();
+                Mezo<ListBox>(form, "lbCsoportkapcsolatokOsztalykivalaszto").SelectedItems.Add("9.B");
+                Assert.Equal(new[] { "9.A", "9.B" }, og.DisztinktCsoportOsztalyok.Select(x => og.Osztalyok.Single(y => y.HivID == x.OsztalyID).Nev).OrderBy(x => x));
                 form.Close();
             }
         }

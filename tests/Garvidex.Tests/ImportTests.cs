@@ -111,6 +111,12 @@ namespace Garvidex.Tests
             var tul = Assert.Throws<AltalanosException>(() => ImportHetirend.Import(new Generator(), Iskola.Munkafuzet(
                 new[] { "Megnevezés", "1", "2", "3", "4", "5", "6" }.Select(x => new object[] { x }).ToArray())));
             Assert.Equal("A rendszer maximum négy hetirendet (és a Minden héten opciót) támogatja.", tul.Message);
+
+            // A room row with an empty "Aktív" cell fails the step and leaves no room behind.
+            Generator og = Eddig(1);
+            Assert.ThrowsAny<Exception>(() => ImportTerem.Import(og, Iskola.Munkafuzet(Iskola.Termek[0], Iskola.Termek[1],
+                new object[] { "Üres", "Tanterem", "Fő épület", "", "", "", "", null, "Nem" })));
+            Assert.Empty(og.Termek);
         }
     }
 }

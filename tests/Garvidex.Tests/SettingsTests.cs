@@ -31,6 +31,8 @@ namespace Garvidex.Tests
             Assert.Equal("Nyelvi", munkafuzet.Worksheets["Tantárgyak"].Cells[2, 2].Value);
 
             Generator ures = new Generator(og);
+            // A second room of the same name, as after importing the room file twice.
+            ures.AddTerem(new Terem(ures.GenerateTeremId(), 0, true, false, "Nyelvi"));
             ures.TantargyTermek = new List<TantargyTerem>();
             ures.PedagogusTermek = new List<PedagogusTermek>();
             ures.OsztalyTermek = new List<OsztalyTerem>();
@@ -63,6 +65,8 @@ namespace Garvidex.Tests
             Iskola.Tabla(og, OrarendTipusEnum.Pedagogus, pedagogus).OraHelyek.Single(x => x.Nap == 5 && x.Ora == 7).OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.NemLehetsegesOra;
 
             ExcelWorkbook munkafuzet = Visszaolvas(ExportOrarendiTabla.Export(og, new ExcelPackage()));
+            // A row whose room cell is left empty loads without a room.
+            munkafuzet.Worksheets["Pedagógusok"].Cells[2, 6].Value = null;
             Generator uj = new Generator(og);
             uj.OrarendiTablak = new List<OrarendiTabla>();
             uj.DefaultOrarendiTablakGen(uj);

@@ -25,7 +25,7 @@ namespace Garvidex {
                 // Only .xlsx is offered because EPPlus reads the Open XML package format.
                 openFileDialog1.Filter = "Excel Files (.xlsx)|*.xlsx;";
 
-                // The outer catch covers failures from the dialog, OpenFile and Load. Its message
+                // The outer catch covers failures from the dialog and OpenFile. Its message
                 // assumes the file is locked by another program.
                 try
                 {
@@ -38,11 +38,6 @@ namespace Garvidex {
                             {
                                 using (var xlPackage = new ExcelPackage())
                                 {
-                                    // Load sits outside the inner try here, so a workbook EPPlus
-                                    // cannot read reaches the outer handler and shows the
-                                    // file-in-use message, not the "file is probably faulty" one.
-                                    xlPackage.Load(myStream);
-
                                     try
                                     {
                                         lblMessage.ForeColor = System.Drawing.Color.BlueViolet;
@@ -51,6 +46,10 @@ namespace Garvidex {
                                         // runs on the UI thread and the label would not redraw
                                         // until it finished.
                                         lblMessage.Update();
+
+                                        // Load is inside the inner try, so a workbook EPPlus cannot
+                                        // read gets the "file is probably faulty" message.
+                                        xlPackage.Load(myStream);
 
                                         // Import returns the object to keep, so OG must be
                                         // reassigned rather than relying on the argument being
@@ -70,6 +69,12 @@ namespace Garvidex {
                                             lblMessage.Text = "Aktuális lépés: Tantárgyfelosztás adatok betöltése";
                                             lblMessage.ForeColor = System.Drawing.Color.Green;
                                             lblImportMessage.Visible = false;
+                                        }
+                                        else
+                                        {
+                                            // Nothing was read: the step stays, and the status shows it again.
+                                            lblMessage.Text = "Aktuális lépés: Csoportadatok betöltése";
+                                            lblMessage.ForeColor = System.Drawing.Color.Green;
                                         }
                                     }
                                     catch (AltalanosException ex)
@@ -310,15 +315,13 @@ namespace Garvidex {
                             {
                                 using (var xlPackage = new ExcelPackage())
                                 {
-                                    // As in the room step, Load is outside the inner try, so read
-                                    // errors fall through to the outer file-in-use message.
-                                    xlPackage.Load(myStream);
-
                                     try
                                     {
                                         lblMessage.ForeColor = System.Drawing.Color.BlueViolet;
                                         lblMessage.Text = "Betöltés folyamatban...";
                                         lblMessage.Update();
+
+                                        xlPackage.Load(myStream);
 
                                         OG = ImportCsoportbesorolasok.Import(OG, xlPackage.Workbook);
                                         RefreshOrarendStat();

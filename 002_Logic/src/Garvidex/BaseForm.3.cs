@@ -222,7 +222,7 @@ namespace Garvidex
 						OrarendGenerator.Classes.Csoport csoport = OG.Csoportok.Where(x => x.Aktiv).Where(x => x.Nev == item).Single();
 						csoport.DisztinktCsopID = disztinktcsopId;
 						foreach (var cso in OG.CsoportOsztalyok.Where(x => x.CsoportID == csoport.HivID)) {
-							Osztaly osztaly = OG.Osztalyok.Where(x => x.Aktiv).Where(x => x.HivID == cso.OsztalyID).Single();
+							Osztaly osztaly = OG.Osztalyok.Where(x => x.HivID == cso.OsztalyID).Single();
 							// Every class a member group is linked to becomes selected. This
 							// change fires the class list's events, which the OnLoading flag
 							// suppresses.
@@ -234,7 +234,8 @@ namespace Garvidex
 					OG.DisztinktCsoportOsztalyok = OG.DisztinktCsoportOsztalyok.Where(x => x.DisztinktCsopID != disztinktcsopId).ToList();
 					foreach (string item in this.lbCsoportkapcsolatokOsztalykivalaszto.SelectedItems)
 					{
-						Osztaly osztaly = OG.Osztalyok.Where(x => x.Aktiv).Where(x => x.Nev == item).Single();
+						// The picker lists every class, active or not.
+						Osztaly osztaly = OG.Osztalyok.Where(x => x.Nev == item).Single();
 						// A class already linked to another set is skipped, so each class ends up
 						// linked to at most one set.
 						if (!OG.DisztinktCsoportOsztalyok.Any(x => x.OsztalyID == osztaly.HivID))

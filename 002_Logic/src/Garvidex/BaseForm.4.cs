@@ -402,9 +402,8 @@ namespace Garvidex
                     if (saveFileDialog.FileName.Substring(saveFileDialog.FileName.Length - 5) != ".xlsx")
                         saveFileDialog.FileName += ".xlsx";
                     var fileInfo = new FileInfo(saveFileDialog.FileName);
-                    var excel = new ExcelPackage();
-                    excel = ExportTeremKapcsolat.Export(OG, excel);
-                    excel.SaveAs(fileInfo);
+                    using (var excel = new ExcelPackage())
+                        ExportTeremKapcsolat.Export(OG, excel).SaveAs(fileInfo);
                     lblMessage.Text = "Sikeres exportálás!";
                     lblMessage.ForeColor = System.Drawing.Color.Green;
                 }
@@ -516,8 +515,10 @@ namespace Garvidex
                 tlpOrarendiTabla.Invalidate();
                 tlpOrarendiTabla.CellBorderStyle = TableLayoutPanelCellBorderStyle.Single;
                 tlpOrarendiTabla.BackColor = Color.WhiteSmoke;
-                // Clears all cell controls, so later code adds the header labels and entries from
-                // scratch.
+                // Disposes and clears all cell controls, so later code adds the header labels and
+                // entries from scratch.
+                foreach (Control cella in tlpOrarendiTabla.Controls.Cast<Control>().ToList())
+                    cella.Dispose();
                 tlpOrarendiTabla.Controls.Clear();
             }
             catch

@@ -28,11 +28,10 @@ namespace Garvidex
 						// always matches itself.
 						if (oh.OraHelyStatusz != OrarendSzerkesztoOraHelyStatusz.Tobbfele)
 						{
-							// Each table must have exactly one slot with Hetirend 0 for every day
-							// and period, or Single throws and the whole grid is abandoned. Only
-							// Hetirend 0 slots are compared, so other week rotas never produce a
-							// disagreement.
-							if (oh.OraHelyStatusz != j.OraHelyek.Where(x => x.Hetirend == 0 && x.Nap == oh.Nap && x.Ora == oh.Ora).Single().OraHelyStatusz)
+							// Each table must have exactly one slot for every day, period and week
+							// rota, or Single throws and the whole grid is abandoned. Each slot is
+							// compared with the slot of the same week rota.
+							if (oh.OraHelyStatusz != j.OraHelyek.Where(x => x.Hetirend == oh.Hetirend && x.Nap == oh.Nap && x.Ora == oh.Ora).Single().OraHelyStatusz)
 							{
 								oh.OraHelyStatusz = OrarendSzerkesztoOraHelyStatusz.Tobbfele;
 							}
@@ -59,9 +58,13 @@ namespace Garvidex
 						// 3, row 2.
 						c.Name = $"{x},{y}";
 						c.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
-						c.Font = new System.Drawing.Font(System.Windows.Forms.Label.DefaultFont, System.Drawing.FontStyle.Bold);
+						// A reused cell keeps the bold font it got the first time.
+						if (!c.Font.Bold)
+							c.Font = new System.Drawing.Font(System.Windows.Forms.Label.DefaultFont, System.Drawing.FontStyle.Bold);
 						c.Margin = new Padding(2, 2, 2, 2);
 						c.Cursor = Cursors.Hand;
+						// A reused cell keeps one click handler.
+						c.Click -= OrarendiTabla_Click;
 						c.Click += OrarendiTabla_Click;
 
 						if (y > 0 && x > 0)

@@ -188,6 +188,7 @@ namespace Garvidex
                                 }
                                 else
                                 {
+                                    lblOrarendTanoraDupla.Visible = false;
                                     ntbOrarendTanoraDupla.Visible = false;
                                     cbOrarendTanoraElhelyezes.Visible = false;
                                 }
@@ -353,24 +354,33 @@ namespace Garvidex
 
         private void OsztalyOrahelyeinekGeneralasa_Click(object sender, EventArgs e)
         {
-            // Regeneration applies only when classes are shown. It replaces the class's slot model
-            // with the default one and redraws only that class's table.
-            if (!OnLoading && cbOrarendEntitasTipus.SelectedItem.ToString() == "Osztály")
+            try
             {
-                OnLoading = true;
-                // SelectedItem is the single selected entry. Single requires exactly one active
-                // class with that name and exactly one table for it.
-                Osztaly aktivOsztaly = OG.Osztalyok.Where(x => x.Aktiv).Where(x => x.Nev == lbOrarendEntitasLista.SelectedItem.ToString()).Single();
-                List<OraHely> orahelyek = OG.DefaultOrahelyModelForOsztaly(OG, aktivOsztaly.HivID);
-                var orarendiTabla = OG.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Osztaly && x.HivEntitasID == aktivOsztaly.HivID).Single();
-                orarendiTabla.OraHelyek = orahelyek;
+                // Regeneration applies only when classes are shown. It replaces the class's slot model
+                // with the default one and redraws only that class's table.
+                if (!OnLoading && cbOrarendEntitasTipus.SelectedItem.ToString() == "Osztály")
+                {
+                    OnLoading = true;
+                    // SelectedItem is the single selected entry. Single requires exactly one active
+                    // class with that name and exactly one table for it.
+                    Osztaly aktivOsztaly = OG.Osztalyok.Where(x => x.Aktiv).Where(x => x.Nev == lbOrarendEntitasLista.SelectedItem.ToString()).Single();
+                    List<OraHely> orahelyek = OG.DefaultOrahelyModelForOsztaly(OG, aktivOsztaly.HivID);
+                    var orarendiTabla = OG.OrarendiTablak.Where(x => x.EntitasTipus == (int)OrarendTipusEnum.Osztaly && x.HivEntitasID == aktivOsztaly.HivID).Single();
+                    orarendiTabla.OraHelyek = orahelyek;
 
-                List<OrarendiTabla> mit = new List<OrarendiTabla>();
-                mit.Add(orarendiTabla);
+                    List<OrarendiTabla> mit = new List<OrarendiTabla>();
+                    mit.Add(orarendiTabla);
 
-                LoadOrarendiTabla(mit);
+                    LoadOrarendiTabla(mit);
 
+                    OnLoading = false;
+                }
+            }
+            catch
+            {
                 OnLoading = false;
+                lblMessage.Text = "Váratlan hiba történt!";
+                lblMessage.ForeColor = System.Drawing.Color.OrangeRed;
             }
         }
 
@@ -404,9 +414,9 @@ namespace Garvidex
                         }
                         else
                         {
-                            // When same-day placement is no longer forced, the box is cleared and
-                            // unlocked rather than restored to the previous LehetAznap.
-                            cbAznapTobb.Checked = false;
+                            // When same-day placement is no longer forced, the box shows the stored
+                            // LehetAznap again and is unlocked.
+                            cbAznapTobb.Checked = tanora.LehetAznap;
                             cbAznapTobb.Enabled = true;
                         }
                     }

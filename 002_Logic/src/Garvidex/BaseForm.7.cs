@@ -204,7 +204,12 @@ namespace Garvidex
                     tabla = OG.OrarendiTablak.Where(x => x.EntitasTipus == 0 && x.HivEntitasID == id).Single();
                 }
                 catch
-                { }
+                {
+                    OnLoading = false;
+                    lblMessage.Text = "Váratlan hiba történt!";
+                    lblMessage.ForeColor = Color.OrangeRed;
+                    return;
+                }
 
                 // The header-cell rules here match the status editor: corner means all slots, a
                 // header means a whole period or day, and an inner cell means one slot.
@@ -323,11 +328,12 @@ namespace Garvidex
                         dialog.FileName += ".xlsx";
 
                     FileInfo excolFile = new FileInfo(dialog.FileName);
-                    ExcelPackage excelPackage = new ExcelPackage();
-                    // Export fills the workbook from OG. SaveAs then writes it, overwriting any
-                    // existing file.
-                    excelPackage = ExportOrarendiTabla.Export(OG, excelPackage);
-                    excelPackage.SaveAs(excolFile);
+                    using (ExcelPackage excelPackage = new ExcelPackage())
+                    {
+                        // Export fills the workbook from OG. SaveAs then writes it, overwriting any
+                        // existing file.
+                        ExportOrarendiTabla.Export(OG, excelPackage).SaveAs(excolFile);
+                    }
                     lblMessage.Text = $"Sikeres exportálás! ";
                     lblMessage.ForeColor = System.Drawing.Color.Green;
                 }

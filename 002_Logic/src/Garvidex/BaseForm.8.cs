@@ -35,11 +35,11 @@ namespace Garvidex
                     if (path.FileName.Substring(path.FileName.Length - 5) != ".xlsx")
                         path.FileName += ".xlsx";
                     FileInfo fi = new FileInfo(path.FileName);
-                    ExcelPackage excel = new ExcelPackage();
-                    // Export takes the package and returns the one to save, so the returned
-                    // package replaces the local one.
-                    excel = ExportOrarend.Export(OG, excel, tipus);
-                    excel.SaveAs(fi);
+                    using (ExcelPackage excel = new ExcelPackage())
+                    {
+                        // Export fills the package and returns it to save, or null when it fails.
+                        ExportOrarend.Export(OG, excel, tipus).SaveAs(fi);
+                    }
                     lblMessage.Text = "Sikeres exportálás! ";
                     lblMessage.ForeColor = System.Drawing.Color.Green;
                 }
@@ -87,9 +87,8 @@ namespace Garvidex
                     if (path.FileName.Substring(path.FileName.Length - 5) != ".xlsx")
                         path.FileName += ".xlsx";
                     FileInfo fi = new FileInfo(path.FileName);
-                    ExcelPackage excel = new ExcelPackage();
-                    excel = ExportKretaOrarend.Export(OG, excel);
-                    excel.SaveAs(fi);
+                    using (ExcelPackage excel = new ExcelPackage())
+                        ExportKretaOrarend.Export(OG, excel).SaveAs(fi);
                     lblMessage.Text = "Sikeres exportálás! ";
                     lblMessage.ForeColor = System.Drawing.Color.Green;
                 }
@@ -129,15 +128,19 @@ namespace Garvidex
                         // timetables.
                         excel = ExportOrarend.Export(OG, excel, OrarendTipusEnum.Osztaly);
                         zip.AddEntry("Osztályok órarendje.xlsx", excel.GetAsByteArray());
+                        excel.Dispose();
                         excel = new ExcelPackage();
                         excel = ExportOrarend.Export(OG, excel, OrarendTipusEnum.Pedagogus);
                         zip.AddEntry("Pedagógusok órarendje.xlsx", excel.GetAsByteArray());
+                        excel.Dispose();
                         excel = new ExcelPackage();
                         excel = ExportOrarend.Export(OG, excel, OrarendTipusEnum.Terem);
                         zip.AddEntry("Termek órarendje.xlsx", excel.GetAsByteArray());
+                        excel.Dispose();
                         excel = new ExcelPackage();
                         excel = ExportKretaOrarend.Export(OG, excel);
                         zip.AddEntry("KrétaExportállomány.xlsx", excel.GetAsByteArray());
+                        excel.Dispose();
                         // The XML comes from OGRevert, the saved state, not from OG, so the bundle
                         // holds the same state that a revert restores.
                         zip.AddEntry("GenerálhatóÁllomany.xml", OGRevert.SaveToXML(true));
@@ -203,9 +206,8 @@ namespace Garvidex
                     if (path.FileName.Substring(path.FileName.Length - 5) != ".xlsx")
                         path.FileName += ".xlsx";
                     FileInfo fi = new FileInfo(path.FileName);
-                    ExcelPackage excel = new ExcelPackage();
-                    excel = ExportHianyzoTanorak.Export(OG, excel);
-                    excel.SaveAs(fi);
+                    using (ExcelPackage excel = new ExcelPackage())
+                        ExportHianyzoTanorak.Export(OG, excel).SaveAs(fi);
                     lblMessage.Text = "Sikeres exportálás! ";
                     lblMessage.ForeColor = System.Drawing.Color.Green;
                 }

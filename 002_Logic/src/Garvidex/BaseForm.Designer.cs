@@ -117,21 +117,21 @@ namespace Garvidex
 
                     cbInaktivalasPedagogus.DataSource = null;
                     cbInaktivalasPedagogus.Items.Clear();
-                    foreach (var pedI in OG.Pedagogusok.Where(x => x.Aktiv).OrderBy(x => x.Nev))
+                    foreach (var pedI in OG.Pedagogusok.Where(x => x.Aktiv || x.HivID == ttf.PedagogusID).OrderBy(x => x.Nev))
                         cbInaktivalasPedagogus.Items.Add(pedI.Nev);
                     cbInaktivalasPedagogus.SelectedItem = OG.Pedagogusok.Where(x => x.HivID == ttf.PedagogusID).Single().Nev.ToString();
 
                     cbInaktivalasOsztalyCsoport.DataSource = null;
                     cbInaktivalasOsztalyCsoport.Items.Clear();
-                    foreach (var osz in OG.Osztalyok.Where(x => x.Aktiv).OrderBy(x => x.Nev))
+                    foreach (var osz in OG.Osztalyok.Where(x => x.Aktiv || x.HivID == ttf.OsztalyID).OrderBy(x => x.Nev))
                         cbInaktivalasOsztalyCsoport.Items.Add(osz.Nev);
-                    foreach (var cs in OG.Csoportok.Where(x => x.Aktiv).OrderBy(x => x.Nev))
+                    foreach (var cs in OG.Csoportok.Where(x => x.Aktiv || x.HivID == ttf.CsoportID).OrderBy(x => x.Nev))
                         cbInaktivalasOsztalyCsoport.Items.Add(cs.Nev);
                     cbInaktivalasOsztalyCsoport.SelectedItem = ttf.OsztalyID > 0 ? OG.Osztalyok.Where(x => x.HivID == ttf.OsztalyID).Single().Nev.ToString() : OG.Csoportok.Where(x => x.HivID == ttf.CsoportID).Single().Nev.ToString();
 
                     cbInaktivalasTantargy.DataSource = null;
                     cbInaktivalasTantargy.Items.Clear();
-                    foreach (var tan in OG.Tantargyak.Where(x => x.Aktiv).OrderBy(x => x.Nev))
+                    foreach (var tan in OG.Tantargyak.Where(x => x.Aktiv || x.HivID == ttf.TantargyID).OrderBy(x => x.Nev))
                         cbInaktivalasTantargy.Items.Add(tan.Nev);
                     cbInaktivalasTantargy.SelectedItem = OG.Tantargyak.Where(x => x.HivID == ttf.TantargyID).Single().Nev.ToString();
                     ntbInaktivalasOraszam.Value = Convert.ToDecimal(ttf.Oraszam);

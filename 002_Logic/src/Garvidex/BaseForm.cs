@@ -440,8 +440,8 @@ namespace Garvidex
         }
 
         /// <summary>
-        /// Loads a saved timetable XML. Exceptions from reading or parsing are not caught here, so
-        /// a malformed file propagates out of the click handler.
+        /// Loads a saved timetable XML. A file that cannot be read or parsed leaves the current
+        /// model as it is and shows the faulty-file message.
         /// </summary>
         private void StartBetoltes_Click(object sender, EventArgs e)
         {
@@ -460,8 +460,18 @@ namespace Garvidex
                             // The cast to int limits a file to 2 GB. The whole file is read into
                             // memory before it is parsed.
                             Buffer = oReader.ReadBytes((int)myStream.Length);
-                            OG = new OrarendGenerator.Generator();
-                            OG.LoadModelByXml(Buffer);
+                            try
+                            {
+                                OrarendGenerator.Generator betoltott = new OrarendGenerator.Generator();
+                                betoltott.LoadModelByXml(Buffer);
+                                OG = betoltott;
+                            }
+                            catch
+                            {
+                                this.lblMessage.Text = "Ismeretlen hiba történt, a fájl valószínűleg hibás.";
+                                this.lblMessage.ForeColor = Color.OrangeRed;
+                                return;
+                            }
                             // Runs straight after loading, before the counts are shown and the
                             // settings phase starts. The spreadsheet import path in this file does
                             // not call it.
@@ -622,10 +632,6 @@ namespace Garvidex
                             {
                                 using (var xlPackage = new ExcelPackage())
                                 {
-                                    // Loading happens outside the inner try, so an invalid or
-                                    // locked workbook falls to the outer catch and gets the "file
-                                    // is probably open" message.
-                                    xlPackage.Load(myStream);
                                     try
                                     {
                                         this.lblMessage.ForeColor = Color.BlueViolet;
@@ -634,6 +640,10 @@ namespace Garvidex
                                         // the UI thread; without it the "loading" text would not
                                         // show.
                                         this.lblMessage.Update();
+                                        // Loading happens inside the inner try, so an invalid
+                                        // workbook gets the "file is probably faulty" message; a
+                                        // locked one already failed to open.
+                                        xlPackage.Load(myStream);
                                         // The importer returns the model that is stored back into
                                         // OG, so it may add to the instance passed in or replace
                                         // it.
@@ -647,6 +657,12 @@ namespace Garvidex
                                             this.lblMessage.Text = "Aktuális lépés: Terem adatok betöltése";
                                             this.lblMessage.ForeColor = Color.Green;
                                             this.lblImportMessage.Visible = false;
+                                        }
+                                        else
+                                        {
+                                            // Nothing was read: the step stays, and the status shows it again.
+                                            this.lblMessage.Text = "Aktuális lépés: Pedagógusadatok betöltése";
+                                            this.lblMessage.ForeColor = Color.Green;
                                         }
                                     }
                                     catch (AltalanosException ae)
@@ -700,12 +716,12 @@ namespace Garvidex
                             {
                                 using (var xlPackage = new ExcelPackage())
                                 {
-                                    xlPackage.Load(myStream);
                                     try
                                     {
                                         this.lblMessage.ForeColor = Color.BlueViolet;
                                         this.lblMessage.Text = "Betöltés folyamatban...";
                                         this.lblMessage.Update();
+                                        xlPackage.Load(myStream);
                                         OG = ImportTerem.Import(OG, xlPackage.Workbook);
 
                                         this.RefreshOrarendStat();
@@ -718,6 +734,12 @@ namespace Garvidex
                                             this.lblMessage.Text = "Aktuális lépés: Osztályadatok betöltése";
                                             this.lblMessage.ForeColor = Color.Green;
                                             this.lblImportMessage.Visible = false;
+                                        }
+                                        else
+                                        {
+                                            // Nothing was read: the step stays, and the status shows it again.
+                                            this.lblMessage.Text = "Aktuális lépés: Terem adatok betöltése";
+                                            this.lblMessage.ForeColor = Color.Green;
                                         }
                                     }
                                     catch (AltalanosException ae)
@@ -773,12 +795,12 @@ namespace Garvidex
                             {
                                 using (var xlPackage = new ExcelPackage())
                                 {
-                                    xlPackage.Load(myStream);
                                     try
                                     {
                                         this.lblMessage.ForeColor = Color.BlueViolet;
                                         this.lblMessage.Text = "Betöltés folyamatban...";
                                         this.lblMessage.Update();
+                                        xlPackage.Load(myStream);
                                         OG = ImportOsztaly.Import(OG, xlPackage.Workbook);
 
                                         this.RefreshOrarendStat();
@@ -792,6 +814,12 @@ namespace Garvidex
                                             this.lblMessage.Text = "Aktuális lépés: Csoportadatok betöltése";
                                             this.lblMessage.ForeColor = Color.Green;
                                             this.lblImportMessage.Visible = false;
+                                        }
+                                        else
+                                        {
+                                            // Nothing was read: the step stays, and the status shows it again.
+                                            this.lblMessage.Text = "Aktuális lépés: Osztályadatok betöltése";
+                                            this.lblMessage.ForeColor = Color.Green;
                                         }
                                     }
                                     catch (AltalanosException ae)

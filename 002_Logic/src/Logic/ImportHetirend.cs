@@ -30,23 +30,23 @@ namespace Logic
 
                 // New rotations are numbered on from the current count, so existing numbers stay
                 // contiguous from 0.
-                int startid = OG.Hetirendek.Count();
+                int startid = after.Hetirendek.Count();
 
                 for (int rownum = 2; rownum <= ws.Dimension.End.Row; rownum++)
                 {
                     string hetirendnev = ws.Cells[rownum, 1].Value.ToString().Trim();
-                    if (!OG.Hetirendek.Any(x => x.Nev == hetirendnev))
+                    if (!after.Hetirendek.Any(x => x.Nev == hetirendnev))
                     {
-                        OG.AddHetirend(new Hetirend(hetirendnev.Trim(), startid));
+                        after.AddHetirend(new Hetirend(hetirendnev.Trim(), startid));
                         startid++;
                     }
                 }
 
                 // The institution's rotation count follows the list, including rotations that
                 // existed before.
-                OG.Intezmeny.Hetirend = OG.Hetirendek.Count();
+                after.Intezmeny.Hetirend = after.Hetirendek.Count();
 
-                return OG;
+                return after;
             }
             catch (AltalanosException e)
             {

@@ -21,17 +21,17 @@ namespace Logic
             {
                 // Each sheet is looked up by its name, so all five sheets must exist under exactly
                 // these names or the call fails and is reported as an unreadable file.
-                OG = LoadLista(OG, excel.Worksheets["Osztályok"], OrarendGenerator.Enums.OrarendTipusEnum.Osztaly);
+                after = LoadLista(after, excel.Worksheets["Osztályok"], OrarendGenerator.Enums.OrarendTipusEnum.Osztaly);
 
-                OG = LoadLista(OG, excel.Worksheets["Csoportok"], OrarendGenerator.Enums.OrarendTipusEnum.Csoport);
+                after = LoadLista(after, excel.Worksheets["Csoportok"], OrarendGenerator.Enums.OrarendTipusEnum.Csoport);
 
-                OG = LoadLista(OG, excel.Worksheets["Pedagógusok"], OrarendGenerator.Enums.OrarendTipusEnum.Pedagogus);
+                after = LoadLista(after, excel.Worksheets["Pedagógusok"], OrarendGenerator.Enums.OrarendTipusEnum.Pedagogus);
 
-                OG = LoadLista(OG, excel.Worksheets["Termek"], OrarendGenerator.Enums.OrarendTipusEnum.Terem);
+                after = LoadLista(after, excel.Worksheets["Termek"], OrarendGenerator.Enums.OrarendTipusEnum.Terem);
 
-                OG = LoadLista(OG, excel.Worksheets["Tantárgyak"], OrarendGenerator.Enums.OrarendTipusEnum.Tantargy);
+                after = LoadLista(after, excel.Worksheets["Tantárgyak"], OrarendGenerator.Enums.OrarendTipusEnum.Tantargy);
 
-                return OG;
+                return after;
             }
             catch(AltalanosException e)
             {
@@ -51,8 +51,8 @@ namespace Logic
         /// </summary>
         private static Generator LoadLista(Generator OG, OfficeOpenXml.ExcelWorksheet ws, OrarendGenerator.Enums.OrarendTipusEnum tipus)
         {
-                    // An empty cell in any column read here throws on ToString and aborts the
-                    // whole import.
+                    // An empty cell in any column read here but the room's throws on ToString and
+                    // aborts the whole import.
                     for (int rownum = 2; rownum <= ws.Dimension.End.Row; rownum++)
                     {
                         string nev = ws.Cells[rownum, 1].Value.ToString();
@@ -82,7 +82,7 @@ namespace Logic
                                 if (OG.Pedagogusok.Where(x => x.Nev == tanar).Count() == 1)
                                     id = OG.Pedagogusok.Where(x => x.Nev == tanar).Single().HivID;
                                 else if (OG.Pedagogusok.Where(x => x.Nev == tanar).Count() > 1)
-                                    id = OG.Pedagogusok.Where(x => x.Nev == tanar && x.SzuletesiDatum == tanarszuletes).Single().HivID;
+                                    id = OG.Pedagogusok.Where(x => x.Nev == tanar && x.SzuletesiDatum == tanarszuletes).SingleOrDefault()?.HivID ?? 0;
 
                                 break;
                             case OrarendGenerator.Enums.OrarendTipusEnum.Tantargy:
@@ -90,8 +90,9 @@ namespace Logic
                                     id = OG.Tantargyak.Where(x => x.Nev == nev).Single().HivID;
                                 break;
                             case OrarendGenerator.Enums.OrarendTipusEnum.Terem:
+                                // Rooms may share a name; the first one takes the row.
                                 if (OG.Termek.Where(x => x.Nev == nev).Count() > 0)
-                                    id = OG.Termek.Where(x => x.Nev == nev).Single().HivID;
+                                    id = OG.Termek.Where(x => x.Nev == nev).First().HivID;
                                 break;
                         }
 
@@ -121,7 +122,7 @@ namespace Logic
 
                                         int teremid = 0;
                                         // An empty room cell leaves the room id at 0.
-                                        if (ws.Cells[rownum, 6].Value.ToString()!="")
+                                        if (Convert.ToString(ws.Cells[rownum, 6].Value)!="")
                                         {
                                             teremid = Convert.ToInt32(ws.Cells[rownum, 6].Value.ToString());
                                         }

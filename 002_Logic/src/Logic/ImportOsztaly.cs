@@ -35,7 +35,7 @@ namespace Logic
 
                 for (int rownum = 2; rownum <= ws.Dimension.End.Row; rownum++)
                 {
-                    int osztalyid = OG.GenerateOsztalyId();
+                    int osztalyid = after.GenerateOsztalyId();
                     int teremid = 0;
                     string evfolyam = ws.Cells[rownum, 2].Value.ToString().Trim();
                     // A "-" year is stored as "Na".
@@ -47,14 +47,14 @@ namespace Logic
                     // throw, and that error is not an AltalanosException, so it escapes unchanged.
                     if (teremnev != "-")
                     {
-                        teremid = OG.Termek.Where(x => x.Nev == teremnev).Single().HivID;
+                        teremid = after.Termek.Where(x => x.Nev == teremnev).Single().HivID;
                     }
-                    OG.AddOsztaly(new Osztaly(osztalyid, true, ws.Cells[rownum, 1].Value.ToString().Trim(), 1, 0, evfolyam));
+                    after.AddOsztaly(new Osztaly(osztalyid, true, ws.Cells[rownum, 1].Value.ToString().Trim(), 1, 0, evfolyam));
 
                     if (teremid != 0)
-                        OG.AddOsztalyTerem(new OsztalyTerem(OG.GenerateOsztalyTermekId(), osztalyid, teremid));
+                        after.AddOsztalyTerem(new OsztalyTerem(after.GenerateOsztalyTermekId(), osztalyid, teremid));
                 }
-                return OG;
+                return after;
 
             }
             catch (AltalanosException e)

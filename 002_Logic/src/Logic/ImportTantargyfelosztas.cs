@@ -125,8 +125,8 @@ namespace Logic
 
                     }
 
-                    // The catch below also swallows the "not imported" errors thrown inside, so
-                    // every failure here reports an ambiguous name.
+                    // The "not imported" errors thrown inside keep their message; any other failure
+                    // here reports an ambiguous name.
                     try
                     {
                         if (zarojeles)
@@ -143,6 +143,10 @@ namespace Logic
                             // the catch turns into the request to add the birth date.
                             TanarID = OG.Pedagogusok.Where(x => x.Nev == Tanar).SingleOrDefault().HivID;
                         }                                       
+                    }
+                    catch (AltalanosException)
+                    {
+                        throw;
                     }
                     catch
                     {

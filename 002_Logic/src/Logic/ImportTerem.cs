@@ -48,12 +48,12 @@ namespace Logic
                         osztalyband = 0;
                     }
                     // Column 8 "Igen" marks the room active; an empty column 1, 8 or 9 throws
-                    // outside the inner catch.
-                    OG.AddTerem(new Terem(OG.GenerateTeremId(), osztalyband, ws.Cells[rownum, 8].Value.ToString() == "Igen", ws.Cells[rownum, 9].Value.ToString() == "Igen", ws.Cells[rownum, 1].Value.ToString().Trim()));
+                    // outside the inner catch, and the caller's model keeps none of the rows.
+                    after.AddTerem(new Terem(after.GenerateTeremId(), osztalyband, ws.Cells[rownum, 8].Value.ToString() == "Igen", ws.Cells[rownum, 9].Value.ToString() == "Igen", ws.Cells[rownum, 1].Value.ToString().Trim()));
 
                 }
 
-                return OG;
+                return after;
             }
             catch (AltalanosException e)
             {

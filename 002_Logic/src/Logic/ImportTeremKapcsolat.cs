@@ -20,15 +20,15 @@ namespace Logic
             {
                 // There is no room sheet here: rooms must already be imported, and the four sheets
                 // must exist under these names.
-                OG = LoadLista(OG, excel.Worksheets["Osztályok"], OrarendGenerator.Enums.OrarendTipusEnum.Osztaly);
+                after = LoadLista(after, excel.Worksheets["Osztályok"], OrarendGenerator.Enums.OrarendTipusEnum.Osztaly);
 
-                OG = LoadLista(OG, excel.Worksheets["Csoportok"], OrarendGenerator.Enums.OrarendTipusEnum.Csoport);
+                after = LoadLista(after, excel.Worksheets["Csoportok"], OrarendGenerator.Enums.OrarendTipusEnum.Csoport);
 
-                OG = LoadLista(OG, excel.Worksheets["Pedagógusok"], OrarendGenerator.Enums.OrarendTipusEnum.Pedagogus);
+                after = LoadLista(after, excel.Worksheets["Pedagógusok"], OrarendGenerator.Enums.OrarendTipusEnum.Pedagogus);
 
-                OG = LoadLista(OG, excel.Worksheets["Tantárgyak"], OrarendGenerator.Enums.OrarendTipusEnum.Tantargy);
+                after = LoadLista(after, excel.Worksheets["Tantárgyak"], OrarendGenerator.Enums.OrarendTipusEnum.Tantargy);
 
-                return OG;
+                return after;
             }
             catch (AltalanosException e)
             {
@@ -52,8 +52,9 @@ namespace Logic
                 int id = 0;
                 int teremid = 0;
 
+                // Rooms may share a name; the first one takes the link.
                 if (OG.Termek.Where(x => x.Nev == teremnev).Count() > 0)
-                    teremid = OG.Termek.Where(x => x.Nev == teremnev).Single().HivID;
+                    teremid = OG.Termek.Where(x => x.Nev == teremnev).First().HivID;
 
                 // Rows naming an unknown room are skipped before the entity is looked up.
                 if (teremid > 0)
@@ -87,7 +88,7 @@ namespace Logic
                             if (OG.Pedagogusok.Where(x => x.Nev == tanar).Count() == 1)
                                 id = OG.Pedagogusok.Where(x => x.Nev == tanar).Single().HivID;
                             else if (OG.Pedagogusok.Where(x => x.Nev == tanar).Count() > 1)
-                                id = OG.Pedagogusok.Where(x => x.Nev == tanar && x.SzuletesiDatum == tanarszuletes).Single().HivID;
+                                id = OG.Pedagogusok.Where(x => x.Nev == tanar && x.SzuletesiDatum == tanarszuletes).SingleOrDefault()?.HivID ?? 0;
 
                             if (id > 0 && !OG.PedagogusTermek.Any(x => x.PedagogusID == id && x.TeremID == teremid))
                                 OG.AddPedagogusTermek(new PedagogusTermek(OG.GeneratePedagogusTermekId(), id, teremid));
