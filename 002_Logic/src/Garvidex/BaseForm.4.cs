@@ -337,8 +337,8 @@ namespace Garvidex
                 Stream fileStream = null;
                 using (OpenFileDialog dialog = new OpenFileDialog { Filter = "Excel Files (.xlsx)|*.xlsx;" })
                 {
-                    // This catch covers opening and reading the file, for example when another
-                    // program keeps it locked.
+                    // This catch covers opening the file, for example when another program keeps
+                    // it locked; a workbook that cannot be read fails inside.
                     try
                     {
                         if (dialog.ShowDialog() == DialogResult.OK && (fileStream = dialog.OpenFile()) != null)
@@ -350,11 +350,11 @@ namespace Garvidex
                             {
                                 using (var package = new ExcelPackage())
                                 {
-                                    package.Load(fileStream);
                                     try
                                     {
                                         lblMessage.ForeColor = System.Drawing.Color.BlueViolet;
                                         lblMessage.Text = "Betöltés folyamatban...";
+                                        package.Load(fileStream);
                                         OG = ImportTeremKapcsolat.Import(OG, package.Workbook);
                                         lblMessage.ForeColor = System.Drawing.Color.Green;
                                         lblMessage.Text = "Sikeres betöltés!";

@@ -266,11 +266,11 @@ namespace Garvidex
                                 {
                                     using (ExcelPackage package = new ExcelPackage())
                                     {
-                                        package.Load(stream);
                                         try
                                         {
                                             lblMessage.ForeColor = Color.BlueViolet;
                                             lblMessage.Text = "Betöltés folyamatban...";
+                                            package.Load(stream);
                                             // The import returns the whole data set, which
                                             // replaces OG.
                                             OG = ImportOrarendiTabla.Import(OG, package.Workbook);

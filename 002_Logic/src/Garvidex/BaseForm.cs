@@ -468,8 +468,8 @@ namespace Garvidex
                             }
                             catch
                             {
-                                this.lblMessage.Text = "Ismeretlen hiba történt, a fájl valószínűleg hibás.";
-                                this.lblMessage.ForeColor = Color.OrangeRed;
+                                // The start screen has no message line, so the message gets a box.
+                                MessageBox.Show("Ismeretlen hiba történt, a fájl valószínűleg hibás.");
                                 return;
                             }
                             // Runs straight after loading, before the counts are shown and the
