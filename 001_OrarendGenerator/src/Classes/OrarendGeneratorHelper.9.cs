@@ -4,6 +4,7 @@ namespace OrarendGenerator.Classes
 	using System;
 	using System.Collections.Generic;
 	using System.Linq;
+	using System.Threading;
 	using System.Xml.Serialization;
 
 
@@ -155,6 +156,11 @@ namespace OrarendGenerator.Classes
 			int BefejezhetetlenFutasDarab = 0;
 			for (int i = 0; true; i++)
 			{
+				// A run stopped by aborting its thread ends here too: under Mono an abort that
+				// arrives inside one of the catch blocks below can be lost while the thread stays
+				// marked, and later aborts are then ignored.
+				if ((Thread.CurrentThread.ThreadState & ThreadState.AbortRequested) != 0)
+					return kimenet;
 				try
 				{
 					oraszamOsszesen = kimenet.Tanorak.Sum(x => x.Oraszam);

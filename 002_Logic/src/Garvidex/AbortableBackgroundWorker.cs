@@ -28,6 +28,9 @@ namespace Garvidex.Classes
             }
             finally
             {
+                // A lost abort leaves the thread marked; the pool thread goes back clean.
+                if ((Thread.CurrentThread.ThreadState & ThreadState.AbortRequested) != 0)
+                    Thread.ResetAbort();
                 workerThread = null;
                 vege.Set();
             }
@@ -45,7 +48,7 @@ namespace Garvidex.Classes
         /// <summary>
         /// Stops the running DoWork and returns once it has ended. An abort that arrives while the
         /// work is inside a catch block can be lost under Mono, so it is repeated until the work
-        /// has ended.
+        /// has ended, and the generator also ends its run when it finds the abort still marked.
         /// </summary>
         public void Abort()
         {
