@@ -32,8 +32,6 @@ namespace OrarendGenerator.Classes
                 if (UtkozoAdatok.Csoportok.Count() == 2) //pontosan 2 csoport tartozik a tanórához
                 {
                     DisztinktCsoportok1 = UtkozoGeneralasKetCsoportra(UtkozoAdatok);
-                    if (DisztinktCsoportok1.Count == 0)
-                        nemSzetszedheto.Add(tanora.HivID);
 
                     foreach (var DisztinktCsoportPar in DisztinktCsoportok1)
                     {
@@ -165,7 +163,7 @@ namespace OrarendGenerator.Classes
                         #endregion csere generálása
                     }
                 }
-                else
+                if (DisztinktCsoportok1 == null || DisztinktCsoportok1.Count == 0)
                     nemSzetszedheto.Add(tanora.HivID);
 
                 // Rebuilt from Model because the new lessons have just been added and counts have
